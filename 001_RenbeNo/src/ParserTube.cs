@@ -673,7 +673,7 @@ namespace RenbeNo
         {
             String keyword = Parameters["keyword"].ToString();
             SortableList<KeywordSimilar> info = new SortableList<KeywordSimilar>();
-            String url = "https://ads.youtube.com/keyword_tool_ajax?action_get_kw_by_score=1&query=" + Extensions.URLEncode(keyword) + "&lang=en";
+            String url = "https://ads.youtube.com/keyword_tool_ajax?action_get_kw_by_score=1&query=" + Functions.Extensions.URLEncode(keyword) + "&lang=en";
             string result = GetWebPageData(url);
 
             if (!String.IsNullOrEmpty(result))
@@ -724,7 +724,7 @@ namespace RenbeNo
             for (int i = 0; i <= mywords.Count - 1; i++)
             {
                 Keyword key = mywords[i];
-                String google = "http://www.google.com/search?q=" + Extensions.URLEncode(key.Title);
+                String google = "http://www.google.com/search?q=" + Functions.Extensions.URLEncode(key.Title);
                 String googleans = DownloadWebPage(google);
 
                 // A page counts as showing videos only when both markers appear. A failed download
@@ -754,7 +754,7 @@ namespace RenbeNo
             for (int i = 0; i <= mywords.Count - 1; i++)
             {
                 Keyword key = mywords[i];
-                String google = "http://www.google.com/search?q=" + Extensions.URLEncode(key.Title);
+                String google = "http://www.google.com/search?q=" + Functions.Extensions.URLEncode(key.Title);
                 String googleans = DownloadWebPage(google);
 
                 if (googleans.Contains("videobox") && googleans.Contains("youtube.com/watch"))

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using AlneTia;
-using AlneTia.FBJeetLib;
+using static AlneTia.FBJeetLib;
 
 namespace ZalvaRia
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using AlneTia;
-using AlneTia.FBFenvarexLib;
+using static AlneTia.FBJeetLib;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using AlneTia;
-using AlneTia.FBFenvarexLib;
+using static AlneTia.FBJeetLib;
 using System.Runtime.InteropServices;
 using System.Drawing;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using RestSharp;
-using AlneTia.FBJeetLib;
+using static AlneTia.FBJeetLib;
 using AlneTia;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AlneTia;
-using AlneTia.FBJeetLib;
+using static AlneTia.FBJeetLib;
 using System.IO;
 
 namespace ZalvaRia

@@ -391,7 +391,7 @@ namespace ZalvaRia
                         if (_isSeachVideos)
                             _totalVideo = VideoDB.GetUnpostedVideoCount(_page.PageID, true);
                         else
-                            _totalVideo = VideoDB.GetUnpostedVideoCount(_page.PageID);
+                            _totalVideo = VideoDB.GetUnpostedVideoCount(_page.PageID, false);
                     }
                     _TotalVideos = _totalVideo;
                     if ((_totalVideo % 20) > 0)
@@ -615,7 +615,7 @@ namespace ZalvaRia
                 }
                 else
                 {
-                    list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, 20);
+                    list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, 20, false, false);
                     content.Document.InvokeScript("SetCSS", new object[] { "findtop" });
                 }
             }
@@ -919,9 +919,9 @@ namespace ZalvaRia
             HtmlElement disqualify = content.Document.GetElementById("disqualify");
             string dis = disqualify.GetAttribute("value");
             int i = Convert.ToInt32(dis);
-            if (i == 1) _page.Disqualify = Page.PageLinkType.Lengthy;
-            else if (i == 2) _page.Disqualify = Page.PageLinkType.Remix;
-            else _page.Disqualify = Page.PageLinkType.None;
+            if (i == 1) _page.Disqualify = Page.PageLinkType.PostVideoWithLink;
+            else if (i == 2) _page.Disqualify = Page.PageLinkType.RemoveLinksBeforPost;
+            else _page.Disqualify = Page.PageLinkType.DontPost;
 
 
             HtmlElement postgap = content.Document.GetElementById("postgap");
@@ -1107,7 +1107,7 @@ namespace ZalvaRia
         {
             
             this.Text = "VidPush - PRO";
-            Updater _updater = new Updater(Application.ExecutablePath.Substring(Application.ExecutablePath.LastIndexOf("\\")));
+            Updater _updater = new Updater(Application.ExecutablePath.Substring(Application.ExecutablePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar)));
             ThreadStart st = new ThreadStart(_updater.CheckUpdate);
             Thread th = new Thread(st);
             th.Start();

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using AlneTia.FBJeetLib;
+using static AlneTia.FBJeetLib;
 using AlneTia;
 using RenbeNo;
 using System.Collections.Generic;
@@ -146,7 +146,7 @@ namespace ZalvaRia
                         // URL. Resolution problems come back through e rather than as an
                         // exception. A value that already contains "http" is posted as it is.
                         if(!vid.Url.Contains("http")&&!vid.Url.Contains("https")){
-                        lYTUrl = cYouTube.getDownloadURL(vid.Url, ref e);
+                        lYTUrl = cYouTube.getDownloadURL(vid.Url, out e);
                         }else 
                          lYTUrl = vid.Url;
 

@@ -80,7 +80,7 @@ namespace AlneTia
             return cmd.ExecuteNonQuery();
         }
 
-        public static int ExecuteNonQuery(string query, Dictionary<string, object> param)
+        public static int ExecuteNonQuery(string query, Dictionary<string, object> param = null)
         {
             // Uses a new connection for each call and closes it when the using block ends, so this
             // overload cannot take part in a caller's transaction.

@@ -7,7 +7,7 @@
  */
 using System.Data.SQLite;
 using System.Threading;
-using FBJeetLib;
+using static AlneTia.FBJeetLib;
 
 namespace AlneTia
 {

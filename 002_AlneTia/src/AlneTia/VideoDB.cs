@@ -11,7 +11,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using FBJeetLib;
+using static AlneTia.FBJeetLib;
 using Functions;
 
 namespace AlneTia
@@ -71,7 +71,7 @@ namespace AlneTia
 
                     try
                     {
-                        DBManager.ExecuteNonQuery("CREATE TABLE playlist (ID Number PRIMARY KEY NOT NULL, PageID TEXT(100), PlayListID TEXT(500));", new Dictionary<string, object>());
+                        DBManager.ExecuteNonQuery("CREATE TABLE playlist (ID INTEGER PRIMARY KEY NOT NULL, PageID TEXT(100), PlayListID TEXT(500));", new Dictionary<string, object>());
                     }
                     catch
                     {}
@@ -132,7 +132,7 @@ namespace AlneTia
         /// </summary>
         /// <param name="page"></param>
         /// <returns>sucess status</returns>        
-        public static bool SavePage(Page page,bool lockit)
+        public static bool SavePage(Page page,bool lockit = true)
         {
             // Upsert keyed on PageID. The existence check picks INSERT or UPDATE, and both
             // statements are bound from the same parameter set, so a new column must be added to
@@ -157,7 +157,7 @@ namespace AlneTia
                     {"PageID",page.PageID},{"LastUpdatedOn",page.LastUpdatedOn},
                     { "NextUpdateOn",page.NextUpdateOn},{"MaxPostCountDaily",page.MaxPostCountDaily},{"AutoUpdate",page.AutoUpdate},
                     {"IsPrivate",page.IsPrivate },{"PostGap",page.PostGap},{"FacebookError",page.FacebookError},
-                    {"CreateDate",page.Createdate},{"IsActive",page.IsActive},{"FBScreenName",page.FBScreenName},
+                    {"Createdate",page.Createdate},{"IsActive",page.IsActive},{"FBScreenName",page.FBScreenName},
                     {"DontAutoSearch",page.DontAutoSearch},
                     {"Note",page.Note},{"VideoQuality",page.VideoQuality},
                     {"Disqualify",page.Disqualify},{"NextSearchOn",page.NextSearchOn},
@@ -222,7 +222,7 @@ namespace AlneTia
             int i = DBManager.ExecuteNonQuery(@"INSERT INTO Authentication (FBAppID, FBAppSecret, AppName, FacebookAccessToken, Success_Code, CreateDate, IsActive) 
                     VALUES(@FBAppID, @FBAppSecret,@AppName, @FacebookAccessToken, @Success_Code, @Createdate, @IsActive)",
                new Dictionary<string, object>(){ {"FBAppID",Oauth.FBAppID},{"FBAppSecret",Oauth.FBAppSecret},
-                {"FacebookAccessToken",Oauth.FacebookAccessToken},{"Success_Code",Oauth.Success_Code},{"CreateDate",Oauth.CreateDate},
+                {"FacebookAccessToken",Oauth.FacebookAccessToken},{"Success_Code",Oauth.Success_Code},{"Createdate",Oauth.CreateDate},
                 {"IsActive",Oauth.IsActive}, {"AppName",Oauth.AppName}});
             Oauth = null; 
             if (i > 0)
@@ -1006,7 +1006,7 @@ namespace AlneTia
             }
             else if (lupdated)
             {
-                Query = "UPDATE Video SET PageID=@PageID, Keywords=@Keywords, Categories=@Categories, Description=@Description, Title=@Title, Thumbnail=@Thumbnail, Author=@Author, Collectedon=@Collectedon, IsError=@IsError, Reason=@Reason, Rating=@Rating, Posted=@Posted, Postedon=@Postedon, FilePath=@FilePath, Downloaded=@Downloaded, PostedVideoID=@PostedVideoID, IsHide=@IsHide, AddOnQueue=@AddOnQueue, IsSearch=@IsSearch WHERE URL=@URL";
+                Query = "UPDATE Video SET PageID=@PageID, Keywords=@Keywords, Categories=@Categories, Description=@Description, Title=@Title, Thumbnail=@Thumbnail, Author=@Author, Collectedon=@CollectedOn, IsError=@IsError, Reason=@Reason, Rating=@Rating, Posted=@Posted, Postedon=@Postedon, FilePath=@FilePath, Downloaded=@Downloaded, PostedVideoID=@PostedVideoID, IsHide=@IsHide, AddOnQueue=@AddOnQueue, IsSearch=@IsSearch WHERE URL=@URL";
             }
          
             if (!string.IsNullOrEmpty(Query))

@@ -461,7 +461,7 @@ namespace AlneTia
         {
             try
             {
-                string url = GetWebPageData("https://www.youtube.com/watch?v=" + Extensions.URLEncode(videoid));
+                string url = GetWebPageData("https://www.youtube.com/watch?v=" + Functions.Extensions.URLEncode(videoid));
                 if (!string.IsNullOrEmpty(url))
                 {
                     string x = "\"keywords\": \"";
