@@ -5,29 +5,37 @@ using AlneTia;
 
 namespace ZalvaRia
 {
-    static class Program
+    public static class Program
     {
         /// <summary>
-        /// Creates the app data folder and, on first start, the database from the shipped schema;
-        /// brings the database up to date, shows the splash while the main window loads, then runs
-        /// the main window.
+        /// Prepares the database, shows the splash while the main window loads, then runs the
+        /// main window.
         /// </summary>
         [STAThread]
         static void Main()
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            AlneTia.Globals.CreateAppDataPath();
-            Directory.CreateDirectory(AlneTia.Globals.GetAppDataPath() + "\\data");
-            if (!File.Exists(AlneTia.Globals.GetAppDataPath() + AlneTia.Globals.DATA_PATH))
-                DBManager.ExecuteNonQuery(File.ReadAllText(Path.Combine(Globals.GetAppPath(), "schema.sql")));
-            VideoDB.UpgradeDB();
+            PrepareDatabase();
             Globals.Splash = new Splash();
             Globals.Splash.Show();
             Application.DoEvents();
             Globals.MainWindow = new Main();
             Globals.MainWindow.Shown += delegate { Globals.Splash.Hide(); };
             Application.Run(Globals.MainWindow);
+        }
+
+        /// <summary>
+        /// Creates the app data folder and, on first start, the database from the shipped schema
+        /// beside the program, then brings the database up to date.
+        /// </summary>
+        public static void PrepareDatabase()
+        {
+            AlneTia.Globals.CreateAppDataPath();
+            Directory.CreateDirectory(AlneTia.Globals.GetAppDataPath() + "\\data");
+            if (!File.Exists(AlneTia.Globals.GetAppDataPath() + AlneTia.Globals.DATA_PATH))
+                DBManager.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")));
+            VideoDB.UpgradeDB();
         }
     }
 }
