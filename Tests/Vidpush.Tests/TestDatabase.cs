@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using AlneTia;
 using Xunit;
 
@@ -25,6 +27,17 @@ namespace Vidpush.Tests
 
         public static void Ensure()
         {
+        }
+
+        /// <summary>Waits for the queued workers until the condition holds (a minute at most).</summary>
+        public static void WaitFor(Func<bool> done)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.Elapsed < TimeSpan.FromMinutes(1), "the workers did not finish in a minute");
+                Thread.Sleep(200);
+            }
         }
     }
 }
