@@ -31,6 +31,8 @@ fi
 mkdir -p "$XDG_CONFIG_HOME"
 cert-sync --quiet --user "$certs/ca.pem" >/dev/null || exit 1
 
+# The stand-in writes each video post it takes to this file, as a JSON line.
+export STANDIN_POSTS=${STANDIN_POSTS:-$XDG_CONFIG_HOME/standin-posts.log}
 portfile=$(mktemp -u)
 STANDIN_CERTS=$certs python3 "$here/standin.py" "$portfile" &
 standin=$!

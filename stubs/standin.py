@@ -8,12 +8,20 @@ Every answer is computed from the catalog in stubs/catalog.json:
 
 - www.googleapis.com/youtube/v3/: search, videos, channels, playlistItems (YouTube Data API v3);
 - www.youtube.com: get_video_info (the query-string reply with url_encoded_fmt_stream_map) and
-  videoplayback (a file body, the address the formats point at).
+  videoplayback (a file body, the address the formats point at);
+- graph.facebook.com: app checks and names, debug_token, oauth/access_token, and v2.4 me with
+  its accounts, page tokens and video posts (each post is written, as a JSON line, to the file
+  that STANDIN_POSTS names);
+- www.facebook.com: the login dialog, a plain sign-in stand-in that signs the user in at once and
+  redirects with a user token.
 
 Usage: standin.py PORTFILE  (binds a free port and writes it to PORTFILE)
 """
+import hashlib
+import itertools
 import json
 import os
+import threading
 import ssl
 import sys
 from datetime import datetime, timedelta
@@ -187,7 +195,134 @@ def googleapis(handler, path, q):
     return status, "application/json; charset=UTF-8", json.dumps(body).encode()
 
 
-HOSTS = {"www.googleapis.com": googleapis, "www.youtube.com": youtube_site}
+FB = DATA["facebook"]
+APPS = {a["id"]: a for a in FB["apps"]}
+USER = FB["user"]
+PAGES = {p["id"]: p for p in USER["pages"]}
+FB_PAGE = 2
+POST_IDS = itertools.count(730000000000001)
+POST_LOCK = threading.Lock()
+
+
+def fb_token(kind, key):
+    """The stand-in's tokens: U user, L long-lived user (both for an app), P a page's."""
+    return "EAA" + kind + hashlib.sha1(("%s|%s" % (kind, key)).encode()).hexdigest()[:28]
+
+
+USER_TOKENS = {}
+for _app in APPS:
+    USER_TOKENS[fb_token("U", _app)] = _app
+    USER_TOKENS[fb_token("L", _app)] = _app
+PAGE_TOKENS = {fb_token("P", pid): pid for pid in PAGES}
+
+
+def fb_error(message, code, status=400):
+    return status, {"error": {"message": message, "type": "OAuthException", "code": code, "fbtrace_id": "standin"}}
+
+
+def fb_exchange(q):
+    app = APPS.get(q.get("client_id"))
+    if not app or q.get("client_secret") != app["secret"]:
+        return fb_error("Error validating client secret.", 1)
+    if USER_TOKENS.get(q.get("fb_exchange_token")) != app["id"] or q.get("grant_type") != "fb_exchange_token":
+        return fb_error("Invalid OAuth access token.", 190)
+    return 200, {"access_token": fb_token("L", app["id"]), "token_type": "bearer", "expires_in": 5183944}
+
+
+def fb_debug_token(q):
+    if not q.get("input_token"):
+        return fb_error("(#100) The parameter input_token is required", 100)
+    viewer = USER_TOKENS.get(q.get("access_token"))
+    if not viewer:
+        return fb_error("Invalid OAuth access token.", 190)
+    app = USER_TOKENS.get(q["input_token"])
+    if not app:
+        return fb_error("Invalid OAuth access token: the input_token is not valid.", 190)
+    if app != viewer:
+        return fb_error("(#100) The App_id in the input_token did not match the Viewing App", 100)
+    return 200, {"data": {"app_id": app, "type": "USER", "application": APPS[app]["name"], "expires_at": 0,
+                          "is_valid": True, "scopes": ["manage_pages", "publish_pages", "user_posts"], "user_id": USER["id"]}}
+
+
+def fb_accounts(token, start):
+    pages = USER["pages"][start:start + FB_PAGE]
+    paging = {"cursors": {"before": str(start), "after": str(start + len(pages))}}
+    link = "https://graph.facebook.com/v2.4/%s/accounts?" % USER["id"]
+    if start > 0:
+        paging["previous"] = link + urlencode({"access_token": token, "limit": FB_PAGE, "before": start})
+    if start + FB_PAGE < len(USER["pages"]):
+        paging["next"] = link + urlencode({"access_token": token, "limit": FB_PAGE, "after": start + FB_PAGE})
+    return {"data": [{"id": p["id"], "name": p["name"], "category": p["category"], "access_token": fb_token("P", p["id"]),
+                      "perms": ["ADMINISTER", "CREATE_CONTENT"]} for p in pages], "paging": paging}
+
+
+def fb_post_video(pid, q):
+    if PAGE_TOKENS.get(q.get("access_token")) != pid:
+        return fb_error("Invalid OAuth access token.", 190)
+    if not q.get("file_url"):
+        return fb_error("(#100) The video file could not be read: file_url is required", 100)
+    with POST_LOCK:
+        post = dict(q, id=str(next(POST_IDS)), page_id=pid)
+        del post["access_token"]
+        if os.environ.get("STANDIN_POSTS"):
+            with open(os.environ["STANDIN_POSTS"], "a", encoding="utf-8") as f:
+                f.write(json.dumps(post) + "\n")
+    return 200, {"id": post["id"]}
+
+
+def fb_graph(q, path):
+    parts = path.strip("/").split("/")
+    if parts[0] == "v2.4":
+        parts = parts[1:]
+    token = q.get("access_token", "")
+    if parts == ["oauth", "access_token"]:
+        return fb_exchange(q)
+    if parts == ["debug_token"]:
+        return fb_debug_token(q)
+    if parts[0] in APPS and len(parts) == 1:
+        app = APPS[parts[0]]
+        if "roles" in q.get("fields", ""):
+            if token != "%s|%s" % (app["id"], app["secret"]):
+                return fb_error("Invalid OAuth access token signature.", 190)
+            return 200, {"data": [{"app_id": app["id"], "user": USER["id"], "role": "administrators"}]}
+        return 200, {"id": app["id"], "name": app["name"], "picture": {"data": {"url": "https://graph.facebook.com/%s/picture" % app["id"]}}}
+    if parts[0] in ("me", USER["id"]):
+        if token not in USER_TOKENS:
+            return fb_error("Invalid OAuth access token.", 190)
+        if parts[1:] == ["accounts"]:
+            return 200, fb_accounts(token, int(q.get("after", 0)))
+        return 200, {"accounts": fb_accounts(token, 0), "id": USER["id"], "name": USER["name"], "email": USER["email"]}
+    if parts[0] in PAGES:
+        if parts[1:] == ["videos"]:
+            return fb_post_video(parts[0], q)
+        if token not in USER_TOKENS:
+            return fb_error("Invalid OAuth access token.", 190)
+        return 200, {"access_token": fb_token("P", parts[0]), "id": parts[0]}
+    if parts[0].isdigit():
+        return fb_error("(#803) Invalid App ID or some of the aliases you requested do not exist", 803, 404)
+    return fb_error("Unknown path components: /" + "/".join(parts), 2500)
+
+
+def graph(handler, path, q):
+    status, body = fb_graph(q, path)
+    return status, "application/json; charset=UTF-8", json.dumps(body).encode()
+
+
+def facebook_site(handler, path, q):
+    if path == "/dialog/oauth":
+        app = APPS.get(q.get("client_id"))
+        if app:
+            target = q["redirect_uri"] + "#" + urlencode({"access_token": fb_token("U", app["id"]), "expires_in": 5183})
+        else:
+            target = q.get("redirect_uri", "") + "?" + urlencode({"error": "invalid_request", "error_description": "Invalid App ID"})
+        return 302, "text/html", b"", {"Location": target}
+    if path == "/connect/login_success.html":
+        return 200, "text/html", b"<html><body>Success</body></html>"
+    return 404, "text/plain", b"not found"
+
+
+HOSTS = {"www.googleapis.com": googleapis, "www.youtube.com": youtube_site,
+         "graph.facebook.com": graph, "www.facebook.com": facebook_site}
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -242,8 +377,10 @@ class Handler(BaseHTTPRequestHandler):
             return self.answer(502, "text/plain", b"unknown host")
         self.answer(*site(self, url.path, query))
 
-    def answer(self, status, ctype, body):
+    def answer(self, status, ctype, body, headers=None):
         self.send_response(status)
+        for name, value in (headers or {}).items():
+            self.send_header(name, value)
         self.send_header("Content-Type", ctype)
         self.send_header("Content-Length", str(len(body)))
         self.end_headers()
@@ -252,9 +389,17 @@ class Handler(BaseHTTPRequestHandler):
         self.wfile.flush()
 
 
+class Server(ThreadingHTTPServer):
+    daemon_threads = True
+
+    def handle_error(self, request, client_address):
+        # A client that drops its connection is no fault of the stand-in's.
+        if not isinstance(sys.exc_info()[1], (ConnectionError, ssl.SSLError)):
+            super().handle_error(request, client_address)
+
+
 def main():
-    server = ThreadingHTTPServer(("127.0.0.1", 0), Handler)
-    server.daemon_threads = True
+    server = Server(("127.0.0.1", 0), Handler)
     server.tls = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
     certs = os.environ.get("STANDIN_CERTS", os.path.join(HERE, ".certs"))
     server.tls.load_cert_chain(os.path.join(certs, "hosts.pem"), os.path.join(certs, "hosts.key"))

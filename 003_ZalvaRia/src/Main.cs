@@ -324,7 +324,7 @@ namespace ZalvaRia
                             firstword = item.FBScreenName.Substring(0, 1).ToUpper();
                     }
                     string oauthfailed = "";
-                    var app = Globals.dictOAuth[item.AppID];
+                    var app = Globals.dictOAuth.ContainsKey(item.AppID) ? Globals.dictOAuth[item.AppID] : new Authentication();
                     if (string.IsNullOrEmpty(app.FBAppID) && string.IsNullOrEmpty(app.FBAppSecret) && string.IsNullOrEmpty(item.AppID))
                     {
                         oauthfailed = "<span onclick=\"AddNewApp('" + item.PageID + "');\" class='glyphicon glyphicon-exclamation-sign danger' title='This page not associated with facebook Apps. Click here to add New facebook App'></span>";
