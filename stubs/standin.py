@@ -7,8 +7,15 @@ the hosts it serves (made by stubs/run.sh). It dispatches on the host; an unknow
 Every answer is computed from the catalog in stubs/catalog.json:
 
 - www.googleapis.com/youtube/v3/: search, videos, channels, playlistItems (YouTube Data API v3);
-- www.youtube.com: get_video_info (the query-string reply with url_encoded_fmt_stream_map) and
-  videoplayback (a file body, the address the formats point at);
+- www.youtube.com: get_video_info (the query-string reply with url_encoded_fmt_stream_map),
+  videoplayback (a file body, the address the formats point at), results pages (20 a page) and
+  watch pages with their keywords;
+- gdata.youtube.com: the GData Atom feeds (video search with paging, one video, a user's
+  statistics and uploads);
+- ads.youtube.com: the keyword tool (similar keywords from the catalog's tags, with volumes);
+- www.google.com: search pages, with a video box when a catalog video matches;
+- siteexplorer.search.yahoo.com: backlinks of a video, from the catalog's "backlinks";
+- api.bitly.com: v3/shorten, the same short link for the same long URL;
 - graph.facebook.com: app checks and names, debug_token, oauth/access_token, and v2.4 me with
   its accounts, page tokens and video posts (each post is written, as a JSON line, to the file
   that STANDIN_POSTS names);
@@ -21,11 +28,13 @@ import hashlib
 import itertools
 import json
 import os
+import re
 import threading
 import ssl
 import sys
 from datetime import datetime, timedelta
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from html import escape
 from urllib.parse import parse_qs, quote, urlencode, urlparse
 
 HERE = os.path.dirname(os.path.abspath(__file__))
@@ -94,17 +103,19 @@ def listing(kind, items, total, token):
     return body
 
 
-def words_of(v):
-    return " ".join([v["title"], v["description"]] + v["tags"]).lower()
+def matching(text, order="relevance"):
+    """The videos whose title, description or tags hold every word of the text, most viewed
+    first, or newest first with order "date"."""
+    words = re.findall(r"\w+", text.lower())
+    found = [v for v in VIDEOS.values()
+             if all(w in re.findall(r"\w+", " ".join([v["title"], v["description"]] + v["tags"]).lower()) for w in words)]
+    if order == "date":
+        return sorted(found, key=lambda v: v["publishedAt"], reverse=True)
+    return sorted(found, key=lambda v: v.get("viewCount", 0), reverse=True)
 
 
 def yt_search(q):
-    words = q.get("q", "").lower().split()
-    found = [v for v in VIDEOS.values() if all(w in words_of(v) for w in words)]
-    if q.get("order") == "date":
-        found.sort(key=lambda v: v["publishedAt"], reverse=True)
-    else:
-        found.sort(key=lambda v: v.get("viewCount", 0), reverse=True)
+    found = matching(q.get("q", ""), q.get("order"))
     items, token = page_of(found, q)
     return listing("search", [{"kind": "youtube#searchResult", "id": {"kind": "youtube#video", "videoId": v["id"]},
                                "snippet": snippet(v)} for v in items], len(found), token)
@@ -178,7 +189,24 @@ def get_video_info(q):
                      "length_seconds=253", "video_id=" + vid])
 
 
+def html_page(title, body):
+    return ("<!DOCTYPE html><html><head><title>%s</title></head><body>%s</body></html>" % (escape(title), body)).encode()
+
+
 def youtube_site(handler, path, q):
+    if path == "/results":
+        found = matching(q.get("search_query", ""))
+        start = (int(q.get("page", 1)) - 1) * 20
+        items = "".join('<div class="result-item *sr "><a href="/watch?v=%s">%s</a></div>' % (v["id"], escape(v["title"]))
+                        for v in found[start:start + 20])
+        return 200, "text/html; charset=utf-8", html_page("YouTube", items)
+    if path == "/watch":
+        v = VIDEOS.get(q.get("v"))
+        if not v:
+            return 200, "text/html; charset=utf-8", html_page("YouTube", "<p>This video is unavailable.</p>")
+        data = '<script>var ytplayer = {"args": {"title": "%s", "keywords": "%s", "video_id": "%s"}};</script>' % (
+            escape(v["title"]), escape(",".join(v["tags"])), v["id"])
+        return 200, "text/html; charset=utf-8", html_page(v["title"], data)
     if path == "/get_video_info":
         return 200, "application/x-www-form-urlencoded", get_video_info(q).encode()
     if path == "/videoplayback" and q.get("id") in VIDEOS:
@@ -321,7 +349,99 @@ def facebook_site(handler, path, q):
     return 404, "text/plain", b"not found"
 
 
-HOSTS = {"www.googleapis.com": googleapis, "www.youtube.com": youtube_site,
+ATOM = "http://www.w3.org/2005/Atom"
+YT_NS = "http://gdata.youtube.com/schemas/2007"
+GDATA = "http://gdata.youtube.com/feeds/api"
+
+
+def atom_entry(v, root=False):
+    ns = ' xmlns="%s" xmlns:yt="%s"' % (ATOM, YT_NS) if root else ""
+    return ('<entry%s><id>%s/videos/%s</id><published>%s</published><title>%s</title>'
+            '<link rel="alternate" type="text/html" href="https://www.youtube.com/watch?v=%s&amp;feature=youtube_gdata"/>'
+            '<author><name>%s</name></author><yt:statistics viewCount="%d"/></entry>') % (
+        ns, GDATA, v["id"], v["publishedAt"], escape(v["title"]), v["id"], escape(CHANNELS[v["channelId"]]["username"]),
+        v.get("viewCount", 0))
+
+
+def atom_feed(path, q, videos):
+    size = min(int(q.get("max-results", 25)), PAGE)
+    start = int(q.get("start-index", 1))
+    links = ""
+    if start - 1 + size < len(videos):
+        nxt = dict(q, **{"start-index": start + size, "max-results": size})
+        links = '<link rel="next" type="application/atom+xml" href="%s"/>' % escape("http://gdata.youtube.com%s?%s" % (path, urlencode(nxt)))
+    entries = "".join(atom_entry(v) for v in videos[start - 1:start - 1 + size])
+    return ('<?xml version="1.0" encoding="UTF-8"?><feed xmlns="%s" xmlns:yt="%s"><title>YouTube Videos</title>'
+            '<openSearch:totalResults xmlns:openSearch="http://a9.com/-/spec/opensearch/1.1/">%d</openSearch:totalResults>%s%s</feed>') % (
+        ATOM, YT_NS, len(videos), links, entries)
+
+
+def gdata(handler, path, q):
+    parts = path.strip("/").split("/")[2:]
+    body = None
+    if parts == ["videos"]:
+        body = atom_feed(path, q, matching(q.get("q", ""), "date" if q.get("orderby") == "published" else "relevance"))
+    elif len(parts) == 2 and parts[0] == "videos" and parts[1] in VIDEOS:
+        body = '<?xml version="1.0" encoding="UTF-8"?>' + atom_entry(VIDEOS[parts[1]], root=True)
+    elif len(parts) >= 2 and parts[0] == "users":
+        channel = next((c for c in CHANNELS.values() if c["username"].lower() == parts[1].lower()), None)
+        if channel and parts[2:] == ["uploads"]:
+            body = atom_feed(path, q, [VIDEOS[i] for i in PLAYLISTS[uploads_id(channel)]])
+        elif channel and len(parts) == 2:
+            uploads = [VIDEOS[i] for i in PLAYLISTS[uploads_id(channel)]]
+            body = ('<?xml version="1.0" encoding="UTF-8"?><entry xmlns="%s" xmlns:yt="%s"><title>%s</title>'
+                    '<yt:statistics subscriberCount="%d" totalUploadViews="%d" viewCount="%d"/></entry>') % (
+                ATOM, YT_NS, escape(channel["title"]), channel["subscribers"],
+                sum(v.get("viewCount", 0) for v in uploads), channel["views"])
+    if body is None:
+        return 404, "text/plain", b"Video not found"
+    return 200, "application/atom+xml; charset=UTF-8", body.encode()
+
+
+def keyword_tool(handler, path, q):
+    counts = {}
+    for v in matching(q.get("query", "")):
+        for tag in v["tags"]:
+            counts[tag] = counts.get(tag, 0) + v.get("viewCount", 0)
+    keywords = sorted(counts, key=lambda t: -counts[t])
+    body = {"keywords": keywords,
+            "count": [{"broad": counts[t], "exact": counts[t] // 4, "phrase": counts[t] // 2} for t in keywords]}
+    return 200, "application/json", json.dumps(body).encode()
+
+
+def google(handler, path, q):
+    found = matching(q.get("q", ""))[:1]
+    box = "".join('<div class="videobox"><a href="http://www.youtube.com/watch?v=%s">%s</a></div>' % (v["id"], escape(v["title"]))
+                  for v in found)
+    return 200, "text/html; charset=utf-8", html_page("Google", box + "<div id=\"res\">Web results</div>")
+
+
+def yahoo(handler, path, q):
+    vid = parse_qs(urlparse(q.get("p", "")).query).get("v", [""])[0]
+    entry = DATA["backlinks"].get(vid)
+    if not entry:
+        return 200, "text/html; charset=utf-8", html_page("Site Explorer", "<p>We did not find results.</p>")
+    rows = "".join('<tr><td class="info"><a href="http://rds.yahoo.com/_ylt=A0/**%s">%s</a></td></tr>' % (quote(l["url"], safe=""), escape(l["title"]))
+                   for l in entry["links"])
+    body = ('<ol id="results-tab"><li><span class="btn">Inlinks (%s)</span></li></ol><table id="result-list">%s</table>'
+            % ("{:,}".format(entry["total"]), rows))
+    return 200, "text/html; charset=utf-8", html_page("Site Explorer", body)
+
+
+def bitly(handler, path, q):
+    url = urlparse(q.get("longUrl", ""))
+    if path != "/v3/shorten" or url.scheme not in ("http", "https") or not url.netloc:
+        body = {"status_code": 500, "status_txt": "INVALID_URI", "data": []}
+    else:
+        short = hashlib.sha1(q["longUrl"].encode()).hexdigest()[:7]
+        body = {"status_code": 200, "status_txt": "OK",
+                "data": {"url": "http://bit.ly/" + short, "hash": short, "long_url": q["longUrl"], "new_hash": 0}}
+    return 200, "application/json", json.dumps(body).encode()
+
+
+HOSTS = {"www.googleapis.com": googleapis, "www.youtube.com": youtube_site, "gdata.youtube.com": gdata,
+         "ads.youtube.com": keyword_tool, "www.google.com": google, "siteexplorer.search.yahoo.com": yahoo,
+         "api.bitly.com": bitly,
          "graph.facebook.com": graph, "www.facebook.com": facebook_site}
 
 
