@@ -58,5 +58,24 @@ namespace Vidpush.Tests
             Assert.True(VideoDB.IsChannelExisting("https://www.youtube.com/user/chef", "settings-page"));
             Assert.Equal(new[] { "https://www.youtube.com/playlist?list=PL2" }, read.Playlists);
         }
+
+        [Fact]
+        public void DeletedPageTakesItsListsAndVideosWithIt()
+        {
+            var page = new Page
+            {
+                PageID = "deleted-page", FBScreenName = "Gone", Keywords = new List<string> { "soup" },
+                Channels = new List<string> { "https://www.youtube.com/user/chef" }, Playlists = new List<string> { "https://www.youtube.com/playlist?list=PL3" },
+            };
+            VideoDB.SavePage(page);
+            VideoDB.SaveVideo(new Video { PageID = "deleted-page", Url = "gone1", Title = "Gone", Description = "", Keywords = "", IsSearch = true });
+
+            VideoDB.DeletePage("deleted-page");
+            Assert.Null(VideoDB.GetPage("deleted-page"));
+            Assert.Empty(VideoDB.GetPageKeywords("deleted-page"));
+            Assert.Empty(VideoDB.GetPageChannels("deleted-page"));
+            Assert.Empty(VideoDB.GetPagePlayList("deleted-page"));
+            Assert.False(VideoDB.IsVideoExisting("gone1", "deleted-page"));
+        }
     }
 }
