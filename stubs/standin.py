@@ -86,9 +86,9 @@ def snippet(v):
             "channelTitle": CHANNELS[v["channelId"]]["title"]}
 
 
-def page_of(items, query, default=5):
+def page_of(items, query):
     """One page of items by maxResults and pageToken, and the token of the next page, if any."""
-    size = min(int(query.get("maxResults", default)), PAGE)
+    size = min(int(query.get("maxResults", 5)), PAGE)
     token = query.get("pageToken", "")
     start = int(token[1:]) if token.startswith("o") else 0
     rest = start + size < len(items)
@@ -159,7 +159,7 @@ def yt_playlist_items(q):
     ids = PLAYLISTS[pid]
     items, token = page_of(ids, q)
     out = []
-    for pos, vid in enumerate(items):
+    for vid in items:
         v = VIDEOS[vid]
         sn = snippet(v)
         sn.update({"playlistId": pid, "position": ids.index(vid), "resourceId": {"kind": "youtube#video", "videoId": vid}})
