@@ -3,8 +3,9 @@
 # CA and host certificate once (openssl), imports the CA into Mono's store under the app data
 # folder the command will use (cert-sync --user, under XDG_CONFIG_HOME), starts the stand-in,
 # runs the command with http_proxy and MONO_IOMAP=all set, then stops the stand-in and returns the
-# command's status. Only http_proxy is set: Mono sends https through it too (CONNECT), while the
-# .NET SDK keeps reaching the package registry directly.
+# command's status. Only http_proxy is set: Mono sends https through it too (CONNECT). The .NET
+# SDK sends its package requests through it as well, which the stand-in refuses, so restore and
+# build before this script, not inside it.
 set -u
 here=$(cd "$(dirname "$0")" && pwd)
 export XDG_CONFIG_HOME=${XDG_CONFIG_HOME:-$HOME/.config}
