@@ -299,8 +299,8 @@ namespace RenbeNo
         }
 
         /// <summary>
-        /// Returns the videoCount statistic of the channel, although the variable is named
-        /// viewCount. It gives 0 when the request or parsing fails or no item comes back.
+        /// Returns the viewCount statistic of the channel. It gives 0 when the request or parsing
+        /// fails or no item comes back.
         /// </summary>
         public long GetChannel(String channelID)
         {
@@ -324,7 +324,7 @@ namespace RenbeNo
                 {
                     foreach (var item in chanobj["items"])
                     {
-                        long.TryParse(item["statistics"]["videoCount"].ToString(), out viewCount);
+                        long.TryParse(item["statistics"]["viewCount"].ToString(), out viewCount);
                     }
                 }
             }
@@ -620,9 +620,7 @@ namespace RenbeNo
         public void GetVideoRank()
         {
             int maxLimit = Convert.ToInt32(Parameters["maxLimit"]);
-            // The keyword is URL-encoded here and again through URLEncode below before it goes
-            // into the feed URI.
-            String keyword = HttpUtility.UrlEncode(Parameters["keyword"].ToString());
+            String keyword = Parameters["keyword"].ToString();
             String videoid = Parameters["videoid"].ToString();
             int rank = 0;
 

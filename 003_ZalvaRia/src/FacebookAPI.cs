@@ -552,8 +552,8 @@ namespace ZalvaRia
         public static List<Page> GetFbpagesList(dynamic data)
         {
             List<Page> fbpages = new List<Page>();
-            // Pages from the accounts field carry their own access_token. Pages from later pages
-            // of results do not, so their PageAccessToken stays unset.
+            // Pages carry their own access_token, both in the accounts field and in the later
+            // pages of results.
             if (data.accounts != null)
             {
                 foreach (var item in data.accounts.data)
@@ -578,6 +578,7 @@ namespace ZalvaRia
                     fbpage.PageID = item.id;
                     fbpage.FBScreenName = item.name;
                     fbpage.AppID = Globals.lastApp.FBAppID;
+                    fbpage.PageAccessToken = item.access_token;
                     fbpages.Add(fbpage);
                 }
             }

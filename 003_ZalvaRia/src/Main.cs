@@ -990,7 +990,7 @@ namespace ZalvaRia
             {
                 if (UpdateFBApp(fbid.Trim(), fbsecret.Trim()))
                 {
-                    _page.AppID = fbid;
+                    _page.AppID = fbid.Trim();
                 }
             }
             VideoDB.SavePage(_page);
@@ -1231,14 +1231,14 @@ namespace ZalvaRia
                 DialogResult _result = MessageBox.Show("This video already added in our database. Do you really want to post now on facebook?", "Video already added", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (_result == System.Windows.Forms.DialogResult.Yes)
                 {
-                    Globals.RemovePostedVideo(VideoDB.GetVideoFromURL(v.Url).ID);
+                    Globals.RemovePostedVideo(VideoDB.GetVideoFromURL(v.Url, _page.PageID).ID);
                     int result = 0;
                     if (!string.IsNullOrEmpty(v.Url))
                         result = VideoDB.SaveVideo(v);
                     if (result > 0)
                     {
                         ShowStatus("Ready for posting. It can take few minutes for posting.", 0);
-                        v = VideoDB.GetVideoFromURL(v.Url);
+                        v = VideoDB.GetVideoFromURL(v.Url, _page.PageID);
                         Action<object> code = new Action<object>(WorkerPoster.MakePost);
                         ThreadPool.QueueUserWorkItem(new WaitCallback(code), v.ID);
                         v = null;
@@ -1258,7 +1258,7 @@ namespace ZalvaRia
                 if (result > 0)
                 {
                     ShowStatus("Ready for posting. It can take few minutes for posting.", 0);
-                    v = VideoDB.GetVideoFromURL(v.Url);
+                    v = VideoDB.GetVideoFromURL(v.Url, _page.PageID);
                     Action<object> code = new Action<object>(WorkerPoster.MakePost);
                     ThreadPool.QueueUserWorkItem(new WaitCallback(code), v.ID);
                     v = null;

@@ -56,11 +56,11 @@ namespace Vidpush.Tests
             FBJeetLib.SearchForChannelUpdates(page);
             TestDatabase.WaitFor(() => VideoDB.GetPostingVideoCount("collect-channel") == 64);
 
-            Video soup = VideoDB.GetVideoFromURL("soupTomat04");
+            Video soup = VideoDB.GetVideoFromURL("soupTomat04", "collect-channel");
             Assert.Equal("Warm tomato soup, see for the list.", soup.Description);
             Assert.True(soup.IsPostingVideo);
-            Assert.NotNull(VideoDB.GetVideoFromURL("bulkRec0001"));
-            Assert.NotNull(VideoDB.GetVideoFromURL("bulkRec0060"));
+            Assert.NotNull(VideoDB.GetVideoFromURL("bulkRec0001", "collect-channel"));
+            Assert.NotNull(VideoDB.GetVideoFromURL("bulkRec0060", "collect-channel"));
         }
 
         [Fact]
@@ -99,9 +99,9 @@ namespace Vidpush.Tests
         }
 
         [Fact]
-        public void ChannelVideoCountIsRead()
+        public void ChannelViewCountIsRead()
         {
-            Assert.Equal(60, new ParserTube().GetChannel("UCbakerybulk000000000002"));
+            Assert.Equal(78300, new ParserTube().GetChannel("UCbakerybulk000000000002"));
             Assert.Equal(0, new ParserTube().GetChannel("UCunknown000000000000000"));
         }
 

@@ -29,7 +29,7 @@ namespace Vidpush.Tests
                 PageID = pageId, Url = url, Title = "Title of " + url, Description = "About " + url, Keywords = keywords,
                 CollectedOn = DateTime.Now, IsPostingVideo = true, AddOnQueue = DateTime.Now, IsSearch = true,
             });
-            return VideoDB.GetVideoFromURL(url);
+            return VideoDB.GetVideoFromURL(url, pageId);
         }
 
         static Video PostedOffTheUiThread(Video video)
@@ -65,7 +65,7 @@ namespace Vidpush.Tests
 
             List<Page> pages = FacebookAPI.GetPages(app.Success_Code, app.FacebookAccessToken);
             Assert.Equal(new[] { "Cooking Club", "Cat Lovers", "Bread Makers", "Soup Society", "Piano Cats" }, pages.Select(p => p.FBScreenName));
-            Assert.False(string.IsNullOrEmpty(pages[0].PageAccessToken));
+            Assert.All(pages, p => Assert.StartsWith("EAAP", p.PageAccessToken));
             foreach (Page page in pages)
                 Assert.True(VideoDB.SavePage(page));
             Assert.Equal(KitchenApp, VideoDB.GetPage("500000000000005").AppID);
@@ -142,9 +142,12 @@ namespace Vidpush.Tests
         [Fact]
         public void VideosArePostedByTheirAddress()
         {
-            Page page = KitchenPages()[0];
+            List<Page> pages = KitchenPages();
+            Page page = pages[0];
             page.Keywords = new List<string> { "pasta" };
             VideoDB.SavePage(page);
+            // Another page collected the same video first.
+            VideoDB.SaveVideo(new Video { PageID = pages[1].PageID, Url = "gardenRain5", Title = "", Description = "", Keywords = "", CollectedOn = DateTime.Now });
             Main main = Window();
             main.ShowPage(page.PageID, 1, false);
 
@@ -153,10 +156,12 @@ namespace Vidpush.Tests
             Assert.True(Task.Run(() => main.PostbyURL(file, "Pesto", "Fresh")).Result);
             Assert.False(Task.Run(() => main.PostbyURL("http://www.youtube.com/videoplayback?id=missing", "Gone", "")).Result);
 
-            TestDatabase.WaitFor(() => VideoDB.GetVideoFromURL("gardenRain5").Posted && VideoDB.GetVideoFromURL(file).Posted);
-            Assert.Equal("http://www.youtube.com/videoplayback?id=gardenRain5&itag=22",
-                (string)Posts().Single(p => (string)p["id"] == VideoDB.GetVideoFromURL("gardenRain5").PostedVideoID)["file_url"]);
-            Assert.Equal(file, (string)Posts().Single(p => (string)p["id"] == VideoDB.GetVideoFromURL(file).PostedVideoID)["file_url"]);
+            TestDatabase.WaitFor(() => VideoDB.GetVideoFromURL("gardenRain5", page.PageID).Posted && VideoDB.GetVideoFromURL(file, page.PageID).Posted);
+            var post = Posts().Single(p => (string)p["id"] == VideoDB.GetVideoFromURL("gardenRain5", page.PageID).PostedVideoID);
+            Assert.Equal("http://www.youtube.com/videoplayback?id=gardenRain5&itag=22", (string)post["file_url"]);
+            Assert.Equal(page.PageID, (string)post["page_id"]);
+            Assert.False(VideoDB.GetVideoFromURL("gardenRain5", pages[1].PageID).Posted);
+            Assert.Equal(file, (string)Posts().Single(p => (string)p["id"] == VideoDB.GetVideoFromURL(file, page.PageID).PostedVideoID)["file_url"]);
         }
     }
 }

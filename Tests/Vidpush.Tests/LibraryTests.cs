@@ -77,9 +77,9 @@ namespace Vidpush.Tests
         public void RankIsThePositionInTheFeedOrZero()
         {
             var finished = new List<object>();
-            Parser(new Dictionary<string, object> { { "keyword", "funny cats" }, { "videoid", "catsJumps06" }, { "maxLimit", 10 } }, finished).GetVideoRank();
+            Parser(new Dictionary<string, object> { { "keyword", "pasta & pesto" }, { "videoid", "pastaPest02" }, { "maxLimit", 10 } }, finished).GetVideoRank();
             Parser(new Dictionary<string, object> { { "keyword", "bread recipe" }, { "videoid", "bulkRec0001" }, { "maxLimit", 55 } }, finished).GetVideoRank();
-            Assert.Equal(new object[] { 2, 0 }, finished);
+            Assert.Equal(new object[] { 1, 0 }, finished);
         }
 
         [Fact]

@@ -65,6 +65,12 @@ namespace Vidpush.Tests
                 VideoDB.SaveVideo(v);
             }
             VideoDB.SaveVideo(NewVideo("queue-page", "unqueued"));
+            var failed = NewVideo("queue-page", "failed");
+            failed.IsPostingVideo = failed.IsError = true;
+            VideoDB.SaveVideo(failed);
+            var posted = NewVideo("queue-page", "posted");
+            posted.IsPostingVideo = posted.Posted = true;
+            VideoDB.SaveVideo(posted);
 
             Assert.Equal(25, VideoDB.GetPostingVideoCount("queue-page"));
             var first = VideoDB.GetUnpostedVideos("queue-page", 1, 20, true);
@@ -76,6 +82,8 @@ namespace Vidpush.Tests
             VideoDB.DeleteQueue("queue-page");
             Assert.Equal(0, VideoDB.GetPostingVideoCount("queue-page"));
             Assert.Equal(1, VideoDB.GetUnpostedVideoCount("queue-page"));
+            Assert.Equal(1, VideoDB.GetErrorVideoCount("queue-page"));
+            Assert.Equal(1, VideoDB.GetPostedVideoCount("queue-page"));
         }
 
         [Fact]
@@ -103,17 +111,24 @@ namespace Vidpush.Tests
         }
 
         [Fact]
-        public void EditedVideoIsSaved()
+        public void EditedOrQueuedVideoIsSavedOnItsOwnPageOnly()
         {
             NewPage("edit-page");
+            NewPage("other-page");
             VideoDB.SaveVideo(NewVideo("edit-page", "edit1"));
-            Video v = VideoDB.GetVideoFromURL("edit1");
+            VideoDB.SaveVideo(NewVideo("other-page", "edit1"));
+            Video v = VideoDB.GetVideoFromURL("edit1", "edit-page");
             v.Title = "New title";
             v.Keywords = "a,b";
+            v.IsPostingVideo = true;
             Assert.Equal(1, VideoDB.SaveVideo(v));
             Video read = VideoDB.GetVideoFromID(v.ID);
             Assert.Equal("New title", read.Title);
             Assert.Equal("a,b", read.Keywords);
+            Assert.Equal(1, VideoDB.GetPostingVideoCount("edit-page"));
+            Video other = VideoDB.GetVideoFromURL("edit1", "other-page");
+            Assert.Equal("Title edit1", other.Title);
+            Assert.False(other.IsPostingVideo);
         }
 
         static List<ParserTube.VideoInfo> Found(string prefix)
@@ -128,24 +143,24 @@ namespace Vidpush.Tests
         [Theory]
         [InlineData(Page.PageLinkType.PostVideoWithLink, "Great clip see http://example.com/x now", false)]
         [InlineData(Page.PageLinkType.RemoveLinksBeforPost, "Great clip see now", false)]
-        [InlineData(Page.PageLinkType.DontPost, "Great clip see now", true)]
-        public void AddVideosFollowsThePageLinkPolicy(Page.PageLinkType policy, string linkDescription, bool plainMarkedPosted)
+        [InlineData(Page.PageLinkType.DontPost, "Great clip see http://example.com/x now", true)]
+        public void AddVideosFollowsThePageLinkPolicy(Page.PageLinkType policy, string linkDescription, bool linkMarkedPosted)
         {
             string id = "policy-" + (int)policy;
             Page page = NewPage(id, policy);
             WorkerSearcher.AddVideos(Found(id), page);
 
-            Video withLink = VideoDB.GetVideoFromURL(id + "link");
-            Video plain = VideoDB.GetVideoFromURL(id + "plain");
+            Video withLink = VideoDB.GetVideoFromURL(id + "link", id);
+            Video plain = VideoDB.GetVideoFromURL(id + "plain", id);
             Assert.Equal(linkDescription, withLink.Description);
-            Assert.False(withLink.Posted);
+            Assert.Equal(linkMarkedPosted, withLink.Posted);
             Assert.Equal("Great clip", plain.Description);
-            Assert.Equal(plainMarkedPosted, plain.Posted);
+            Assert.False(plain.Posted);
             Assert.True(plain.IsSearch);
 
             // Already collected videos are not saved twice.
             WorkerSearcher.AddVideos(Found(id), page);
-            Assert.Equal(plainMarkedPosted ? 1 : 2, VideoDB.GetUnpostedVideoCount(id, true));
+            Assert.Equal(linkMarkedPosted ? 1 : 2, VideoDB.GetUnpostedVideoCount(id, true));
         }
 
         [Fact]

@@ -25,7 +25,7 @@ class Program
             case "tags": Print(ParserTube.GetVideoKeywords(arg)); break;
             case "details": parser.Parameters = new Dictionary<string, object> { { "videoid", arg } }; parser.GetVideoDetails(); break;
             case "watchtags": Print(WorkerSearcher.GetVideoKeywords(arg)); break;
-            case "channel": Console.WriteLine(parser.GetChannelString(arg) + "  videos: " + parser.GetChannel(parser.GetChannelString(arg))); break;
+            case "channel": Console.WriteLine(parser.GetChannelString(arg) + "  views: " + parser.GetChannel(parser.GetChannelString(arg))); break;
             case "user": var info = parser.GetUserInfo(arg); Console.WriteLine(info.SubscriberCount + " subscribers, " + info.TotalVidViews + " upload views, " + info.ViewCount + " views"); Print(info.Videos.Entries.Select(v => v.WatchPage.AbsoluteUri)); break;
             case "rank": parser.Parameters = new Dictionary<string, object> { { "keyword", arg }, { "videoid", args[2] }, { "maxLimit", args.Length > 3 ? args[3] : "100" } }; parser.GetVideoRank(); break;
             case "rankpages": parser.Parameters = new Dictionary<string, object> { { "keyword", arg }, { "videoid", args[2] } }; parser.GetVideoRankParse(); break;

@@ -1006,7 +1006,7 @@ namespace AlneTia
             }
             else if (lupdated)
             {
-                Query = "UPDATE Video SET PageID=@PageID, Keywords=@Keywords, Categories=@Categories, Description=@Description, Title=@Title, Thumbnail=@Thumbnail, Author=@Author, Collectedon=@CollectedOn, IsError=@IsError, Reason=@Reason, Rating=@Rating, Posted=@Posted, Postedon=@Postedon, FilePath=@FilePath, Downloaded=@Downloaded, PostedVideoID=@PostedVideoID, IsHide=@IsHide, AddOnQueue=@AddOnQueue, IsSearch=@IsSearch WHERE URL=@URL";
+                Query = "UPDATE Video SET PageID=@PageID, Keywords=@Keywords, Categories=@Categories, Description=@Description, Title=@Title, Thumbnail=@Thumbnail, Author=@Author, Collectedon=@CollectedOn, IsError=@IsError, Reason=@Reason, Rating=@Rating, Posted=@Posted, Postedon=@Postedon, FilePath=@FilePath, Downloaded=@Downloaded, PostedVideoID=@PostedVideoID, IsHide=@IsHide, AddOnQueue=@AddOnQueue, IsSearch=@IsSearch WHERE URL=@URL AND PageID=@PageID";
             }
          
             if (!string.IsNullOrEmpty(Query))
@@ -1125,12 +1125,12 @@ namespace AlneTia
         /// Get video by its URL
         /// </summary>
         /// <param name="videourl">videourl</param>
+        /// <param name="pageid">the page whose row is wanted</param>
         /// <returns>else null on error or not found</returns>
-        public static FBJeetLib.Video GetVideoFromURL(string videourl)
+        public static FBJeetLib.Video GetVideoFromURL(string videourl, string pageid)
         {
-            // The URL is matched across all pages, so when the same URL is stored for several
-            // pages the first row SQLite returns is the one mapped.
-            string Query = "SELECT * FROM video WHERE URL=@videoid";
+            // The same URL can be stored once per page, so the page's own row is the one mapped.
+            string Query = "SELECT * FROM video WHERE URL=@videoid AND PageID=@pageid";
             FBJeetLib.Video vid = null;
             try
             {
@@ -1138,6 +1138,7 @@ namespace AlneTia
                 {
                     SQLiteCommand command = new SQLiteCommand(Query, Conn);
                     command.Parameters.AddWithValue("videoid", videourl);
+                    command.Parameters.AddWithValue("pageid", pageid);
                     using (SQLiteDataReader reader = command.ExecuteReader())
                     {
                         if (reader.HasRows)
@@ -1680,9 +1681,7 @@ namespace AlneTia
 
         public static void DeleteQueue(string pageid)
         {
-            // Hides every row of the page with Downloaded 1, posted or not, because the filter
-            // checks nothing else.
-            DBManager.ExecuteNonQuery("UPDATE Video set IsHide = 1 WHERE Downloaded = 1 AND PageID=@pageid", new Dictionary<string, object>() { { "pageid", pageid } });
+            DBManager.ExecuteNonQuery("UPDATE Video set IsHide = 1 WHERE Downloaded = 1 AND Posted = 0 AND IsError = 0 AND PageID=@pageid", new Dictionary<string, object>() { { "pageid", pageid } });
         }
 
         public static void DeleteAPI(string appid)

@@ -413,7 +413,7 @@ namespace AlneTia
                         {
                             VideoDB.SaveVideo(vid, false);
                         }
-                        else if (page.Disqualify == FBJeetLib.Page.PageLinkType.DontPost && !vid.Description.Contains("http") && !vid.Description.Contains("https") && !string.IsNullOrEmpty(vid.Description))
+                        else if (page.Disqualify == FBJeetLib.Page.PageLinkType.DontPost && (vid.Description.Contains("http") || vid.Description.Contains("https")))
                         {
                             vid.Posted = true;
                             VideoDB.SaveVideo(vid, false);
@@ -435,8 +435,7 @@ namespace AlneTia
                         }
                         else
                         {
-                            // Descriptions with no link, including empty ones under DontPost, are
-                            // saved unchanged.
+                            // Descriptions with no link are saved unchanged.
                             VideoDB.SaveVideo(vid, false);
                         }
                         vid = null;
