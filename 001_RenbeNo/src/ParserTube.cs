@@ -39,8 +39,8 @@ namespace RenbeNo
         public class UserChannelInfo
         {
             public Int32 SubscriberCount;
-            public Int32 ViewCount;
-            public Int32 TotalVidViews;
+            public Int64 ViewCount;
+            public Int64 TotalVidViews;
             public Google.GData.Client.Feed<Google.YouTube.Video> Videos;
         }
 
@@ -529,8 +529,8 @@ namespace RenbeNo
 
             UserChannelInfo info = new UserChannelInfo();
             info.SubscriberCount = Convert.ToInt32(xel.Attribute("subscriberCount").Value);
-            info.TotalVidViews = Convert.ToInt32(xel.Attribute("totalUploadViews").Value);
-            info.ViewCount = Convert.ToInt32(xel.Attribute("viewCount").Value);
+            info.TotalVidViews = Convert.ToInt64(xel.Attribute("totalUploadViews").Value);
+            info.ViewCount = Convert.ToInt64(xel.Attribute("viewCount").Value);
             info.Videos = GetUploaderVideos(username);
 
             return info;
@@ -783,9 +783,12 @@ namespace RenbeNo
                 HttpWebRequest webRequest = (HttpWebRequest)HttpWebRequest.Create(strURL);
                 webRequest.Method = "GET";
 
-                StreamReader stIn = new StreamReader(webRequest.GetResponse().GetResponseStream());
-                strResult = stIn.ReadToEnd().Trim();
-                stIn.Close();
+                using (WebResponse response = webRequest.GetResponse())
+                using (StreamReader stIn = new StreamReader(response.GetResponseStream()))
+                {
+                    strResult = stIn.ReadToEnd().Trim();
+                    stIn.Close();
+                }
             }
             catch (Exception) { }
 
@@ -817,6 +820,7 @@ namespace RenbeNo
         /// </summary>
         public String DownloadWebPage(string Url)
         {
+            System.Net.WebResponse webResponse = null;
             try
             {
                 // Open a connection
@@ -824,7 +828,7 @@ namespace RenbeNo
                 webRequest.UserAgent = ".NET Framework/2.0";
 
                 // Request response:
-                System.Net.WebResponse webResponse = webRequest.GetResponse();
+                webResponse = webRequest.GetResponse();
 
                 // Open data stream:
                 System.IO.Stream webStream = webResponse.GetResponseStream();
@@ -846,6 +850,12 @@ namespace RenbeNo
             {
                 return "---";
             }
+            finally
+            {
+                // Closed here as well, so a read that fails part way does not hold the connection.
+                if (webResponse != null)
+                    webResponse.Close();
+            }
         }
 
         /// <summary>
@@ -864,7 +874,7 @@ namespace RenbeNo
             {
                 totalBacklinks = StripNonNumeric(node.InnerText);
                 var nodecol = doc.DocumentNode.SelectNodes("//table[@id=\"result-list\"]//td[@class=\"info\"]/a");
-                if (nodecol.Count > 0)
+                if (nodecol != null && nodecol.Count > 0)
                 {
                     foreach (var backlink in nodecol)
                     {

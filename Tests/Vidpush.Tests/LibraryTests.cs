@@ -129,6 +129,9 @@ namespace Vidpush.Tests
 
             Assert.Empty(new ParserTube().GetBacklinks("http://www.youtube.com/watch?v=gardenRain5", out total));
             Assert.Equal(0, total);
+            // The tab gives a count while the list holds no links.
+            Assert.Empty(new ParserTube().GetBacklinks("http://www.youtube.com/watch?v=catsSleep07", out total));
+            Assert.Equal(5, total);
         }
 
         [Fact]
