@@ -179,7 +179,7 @@ def get_video_info(q):
     v = VIDEOS.get(vid)
     if not v:
         reason = "This video does not exist.<br/>Check the address and try again."
-        return "status=fail&errorcode=100&reason=%s&video_id=%s" % (quote(reason, safe=""), quote(vid, safe=""))
+        return "status=fail&errorcode=100&video_id=%s&reason=%s" % (quote(vid, safe=""), quote(reason, safe=""))
     entries = []
     for itag, kind in FORMATS:
         url = "http://www.youtube.com/videoplayback?" + urlencode({"id": vid, "itag": itag})

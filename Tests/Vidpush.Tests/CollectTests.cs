@@ -106,11 +106,15 @@ namespace Vidpush.Tests
         }
 
         [Fact]
-        public void DownloadAddressIsTheFirstOfferedFormatOrTheReason()
+        public void DownloadAddressIsThePreferredOrFirstOfferedFormatOrTheReason()
         {
             string error;
             Assert.Equal("http://www.youtube.com/videoplayback?id=pastaCarb01&itag=22", new Youtuber(0).getDownloadURL("pastaCarb01", out error));
             Assert.Equal("", error);
+            // The preferred format is taken wherever it stands in the map, the last one included.
+            Assert.Equal("http://www.youtube.com/videoplayback?id=pastaCarb01&itag=18", new Youtuber(18).getDownloadURL("pastaCarb01", out error));
+            Assert.Equal("http://www.youtube.com/videoplayback?id=pastaCarb01&itag=17", new Youtuber(17).getDownloadURL("pastaCarb01", out error));
+            // The stand-in's refusal carries its reason as the reply's last pair.
             Assert.Equal("", new Youtuber(0).getDownloadURL("unknownvid1", out error));
             Assert.Equal("This video does not exist.", error);
         }

@@ -129,6 +129,11 @@ namespace Vidpush.Tests
             Video other = VideoDB.GetVideoFromURL("edit1", "other-page");
             Assert.Equal("Title edit1", other.Title);
             Assert.False(other.IsPostingVideo);
+
+            // A row with a file path and no posted video id reads back with no posted video id.
+            DBManager.ExecuteNonQuery("UPDATE Video SET FilePath = @path, PostedVideoID = NULL WHERE ID = @id",
+                new Dictionary<string, object> { { "path", @"C:\videos\edit1.mp4" }, { "id", other.ID } });
+            Assert.Null(VideoDB.GetVideoFromID(other.ID).PostedVideoID);
         }
 
         static List<ParserTube.VideoInfo> Found(string prefix)

@@ -67,7 +67,7 @@ namespace AlneTia
             {
                 foreach (var p in param)
                 {
-                    if (p.GetType() == typeof(System.DateTime))
+                    if (p.Value is System.DateTime)
                     {
                         cmd.Parameters.Add(p.Key, DbType.Date);
                         cmd.Parameters[p.Key].Value = p.Value;
@@ -134,7 +134,7 @@ namespace AlneTia
             {
                 foreach (var p in param)
                 {
-                    if (p.GetType() == typeof(System.DateTime))
+                    if (p.Value is System.DateTime)
                     {
                         cmd.Parameters.Add(p.Key, DbType.Date);
                         cmd.Parameters[p.Key].Value = p.Value;
@@ -178,7 +178,7 @@ namespace AlneTia
                 {
                     foreach (var p in param)
                     {
-                        if (p.GetType() == typeof(System.DateTime))
+                        if (p.Value is System.DateTime)
                         {
                             cmd.Parameters.Add(p.Key, DbType.Date);
                             cmd.Parameters[p.Key].Value = p.Value;
@@ -207,7 +207,7 @@ namespace AlneTia
             {
                 foreach (var p in param)
                 {
-                    if (p.GetType() == typeof(System.DateTime))
+                    if (p.Value is System.DateTime)
                     {
                         cmd.Parameters.Add(p.Key, DbType.Date);
                         cmd.Parameters[p.Key].Value = p.Value;

@@ -117,7 +117,8 @@ namespace AlneTia
             }
             catch (WebException ex)
             {
-                return new Dictionary<string, object>() { { "result", false }, { "content", ex.Response != null ? ex.Response.Headers.ToString() : "" },{ "error", "There was an error fetching data from the network." } };
+                using (ex.Response)
+                    return new Dictionary<string, object>() { { "result", false }, { "content", ex.Response != null ? ex.Response.Headers.ToString() : "" },{ "error", "There was an error fetching data from the network." } };
             }
             finally
             {

@@ -634,12 +634,11 @@ namespace AlneTia
                         {
                             while (reader.Read())
                             {
-                                // Dictionary.Add throws on a second row with the same FBAppID. The
-                                // empty catch then ends the read, and the method returns the apps
-                                // collected so far.
+                                // A later row with the same FBAppID replaces the earlier one, so
+                                // the newest of the app's rows is kept.
                                 Authentication auth = new Authentication();
                                 auth = GetAPI(reader);
-                                apilist.Add(auth.FBAppID, auth);
+                                apilist[auth.FBAppID] = auth;
                             }
                         }
                     }
@@ -1257,7 +1256,7 @@ namespace AlneTia
 
             if (reader["FilePath"] != DBNull.Value)
             {
-                video.PostedVideoID = reader["FilePath"].ToString();
+                video.FilePath = reader["FilePath"].ToString();
             }
 
             if (reader["PostedVideoID"] != DBNull.Value)
@@ -1492,7 +1491,7 @@ namespace AlneTia
                     // Example with IDs 100 down to 1, all matching, and pagesize 20. Page 1 reads
                     // 100..81. For page 2, one step takes the 20 IDs below 100 (99..80) and keeps
                     // their minimum, 80, so the read returns 80..61. Running out of rows returns
-                    // null, and a failing step is skipped, leaving the start unchanged.
+                    // null, and a failing step does the same.
                     for (int i = 1; i < page; i++)
                     {
                         string Query = "SELECT MIN(ID) FROM (SELECT ID FROM Video WHERE PageID=@pageid AND Posted = "+ IsPostedValue +" AND IsError ="+ IsErrorValue+" AND IsHide = "+ IsHideValue +" AND ID < @startid ORDER BY ID DESC LIMIT " + pagesize + ") AS tb ";
@@ -1506,6 +1505,7 @@ namespace AlneTia
                         }
                         catch (Exception)
                         {
+                            return null;
                         }
                     }
                 }

@@ -501,9 +501,12 @@ namespace AlneTia
                 var webRequest = (HttpWebRequest)WebRequest.Create(strURL);
                 webRequest.Method = "GET";
 
-                StreamReader responseReader = new StreamReader(((HttpWebResponse)webRequest.GetResponse()).GetResponseStream());
-                result = responseReader.ReadToEnd().Trim();
-                responseReader.Close();
+                using (var response = (HttpWebResponse)webRequest.GetResponse())
+                using (StreamReader responseReader = new StreamReader(response.GetResponseStream()))
+                {
+                    result = responseReader.ReadToEnd().Trim();
+                    responseReader.Close();
+                }
             }
             catch (Exception ex)
             {

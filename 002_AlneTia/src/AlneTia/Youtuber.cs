@@ -88,7 +88,7 @@ namespace AlneTia
                         // '=' makes Substring throw, which lands in the catch below.
                         string[] nvc = sr.ReadToEnd().Split('&');
 
-                        for (int i = 0; i < nvc.Length - 1; i++)
+                        for (int i = 0; i < nvc.Length; i++)
                         {
                             if (nvc[i] != null)
                             {
@@ -103,11 +103,10 @@ namespace AlneTia
                                 {
                                     url_maps = value;
                                     url_maps = HttpUtility.UrlDecode(url_maps, System.Text.Encoding.UTF8);
-                                    // Only the text before the first <br/> becomes the reason. If
-                                    // the decoded text has no <br/>, IndexOf gives -1, Substring
-                                    // throws, and error receives the exception message instead.
+                                    // Only the text before the first <br/> becomes the reason, or
+                                    // the whole text when it has no <br/>.
                                     int indx = url_maps.IndexOf("<br/>");
-                                    reason = url_maps.Substring(0, indx);
+                                    reason = indx >= 0 ? url_maps.Substring(0, indx) : url_maps;
                                     break;
                                 }
                             }
@@ -133,22 +132,24 @@ namespace AlneTia
 
         /// <summary>
         /// Decodes the map once and splits it on commas into one entry per format; each entry is
-        /// itself an &amp;-separated parameter list. An entry is chosen as soon as its itag equals
-        /// lUserQuality (when that is positive) or matches a table key. Entries are checked in map
-        /// order, so the first such entry wins: with no preference, an entry with itag 22 returns
-        /// its url when the key loop reaches 22. Any exception ends the search with an empty
+        /// itself an &amp;-separated parameter list. With no preference, entries are checked in map
+        /// order and the first whose itag matches a table key wins: an entry with itag 22 returns
+        /// its url when the key loop reaches 22. With a preference (lUserQuality positive), the
+        /// entry with that itag wins wherever it stands in the map, and the first entry of a table
+        /// code is returned only when none has it. Any exception ends the search with an empty
         /// result.
         /// </summary>
         private string getURLFromMap(string url_map)
         {
             //Finds available download urls
             string correctUrl = "";
+            string firstUrl = "";
             try
             {
                 url_map = HttpUtility.UrlDecode(url_map, System.Text.Encoding.UTF8);
                 string[] urlParts = url_map.Split(',');
 
-                for (int i = 0; i < urlParts.Length - 1; i++)
+                for (int i = 0; i < urlParts.Length; i++)
                 {
                     if (urlParts[i] != null)
                     {
@@ -181,7 +182,10 @@ namespace AlneTia
                                     correctUrl = SetQuality(itag, i1, urlParts[i]);
                                     if (!string.IsNullOrEmpty(correctUrl))
                                     {
-                                        return correctUrl;
+                                        if (lUserQuality <= 0)
+                                            return correctUrl;
+                                        if (string.IsNullOrEmpty(firstUrl))
+                                            firstUrl = correctUrl;
                                     }
                                 }
 
@@ -189,6 +193,7 @@ namespace AlneTia
                         }
                     }
                 }
+                return firstUrl;
             }
             catch (Exception)
             {
