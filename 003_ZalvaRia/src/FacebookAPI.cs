@@ -452,7 +452,8 @@ namespace ZalvaRia
             }
         }
         /// <summary>
-        /// This function gets the pages of the user, following the paging links.
+        /// This function gets the pages of the user, following the paging links. A request or
+        /// reply that fails part way gives null rather than the pages read so far.
         /// </summary>
         /// <param name="url"></param>
         /// <param name="success_code"></param>
@@ -492,9 +493,10 @@ namespace ZalvaRia
                     // added exactly once, whether or not a next link follows.
                     while (nextpage != null)
                     {
-                        WebClient client = new WebClient();
                         // The next links already carry the access token, so a bare GET is enough.
-                        var jsonresponse = client.DownloadString(Convert.ToString(nextpage));
+                        string jsonresponse;
+                        using (WebClient client = new WebClient())
+                            jsonresponse = client.DownloadString(Convert.ToString(nextpage));
                         response = JObject.Parse(jsonresponse);
                         if (response.paging.next != null)
                         {
@@ -515,6 +517,7 @@ namespace ZalvaRia
             }
             catch (System.Exception ex)
             {
+                pagelist = null;
             }
             return pagelist;
         }

@@ -523,7 +523,7 @@ namespace ZalvaRia
 
         private void Main_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (LetClose)
+            if (LetClose && e.CloseReason == CloseReason.UserClosing)
             {
                 setSize();
                 e.Cancel = true;
@@ -1279,13 +1279,13 @@ namespace ZalvaRia
             {
                 string[] ids = fullpath.Split(new string[] { "v=" }, StringSplitOptions.RemoveEmptyEntries);
                 if (ids.Length > 1)
-                    return ids[1];
+                    return ids[1].Split('&')[0];
                 else
                     return "";
             }
             else
             {
-                videoid = fullpath.Substring(fullpath.IndexOf(".be") + 4);
+                videoid = fullpath.Substring(fullpath.IndexOf(".be") + 4).Split('?')[0];
                 return videoid;
             }
         }

@@ -52,8 +52,8 @@ namespace ZalvaRia
         public void CheckUpdate()
         {
             ProcessStartInfo si = new ProcessStartInfo();
-            // Relative name, so it resolves against the working directory rather than AppPath.
-            si.FileName = "AppUpdater.exe";
+            // The updater lies beside the program, whatever the working directory.
+            si.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppUpdater.exe");
 
             CreateUpdateFile();
 

@@ -369,10 +369,8 @@ namespace ZalvaRia
                     {
                         postvideo.IsError = true;
                         postvideo.PostedOn = DateTime.Now;
-                        // The video is saved before its Reason is set, so the stored record does
-                        // not include this message unless it is saved again later.
-                        VideoDB.SaveVideo(postvideo, true);
                         postvideo.Reason = t.error.message + " Please try again with another file.";
+                        VideoDB.SaveVideo(postvideo, true);
                         Globals.MainWindow.ShowStatus(postvideo.Reason + " Please try again with another file..", postvideo.ID);
                         lpage.NextUpdateOn = DateTime.Now.AddMinutes(-1);
                         VideoDB.ChangePageNextUpdateDate(lpage.PageID, lpage.NextUpdateOn);
@@ -466,11 +464,13 @@ namespace ZalvaRia
             string strResult = "";
             HttpWebRequest objRequest = (HttpWebRequest)WebRequest.Create(strURL);
             objRequest.Method = "GET";
-            HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse();
-            StreamReader sr = new StreamReader(objResponse.GetResponseStream());
-            string strHTML = sr.ReadToEnd().Trim();//Reads Web Page Contents
-            strResult += strHTML;
-            sr.Close();
+            using (HttpWebResponse objResponse = (HttpWebResponse)objRequest.GetResponse())
+            using (StreamReader sr = new StreamReader(objResponse.GetResponseStream()))
+            {
+                string strHTML = sr.ReadToEnd().Trim();//Reads Web Page Contents
+                strResult += strHTML;
+                sr.Close();
+            }
 
             return strResult;
         }

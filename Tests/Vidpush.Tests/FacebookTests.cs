@@ -155,8 +155,11 @@ namespace Vidpush.Tests
             string file = "http://www.youtube.com/videoplayback?id=gardenTour1&itag=18";
             Assert.True(Task.Run(() => main.PostbyURL(file, "Pesto", "Fresh")).Result);
             Assert.False(Task.Run(() => main.PostbyURL("http://www.youtube.com/videoplayback?id=missing", "Gone", "")).Result);
+            // A watch link with more parameters after the video id.
+            Assert.True(Task.Run(() => main.PostbyURL("https://www.youtube.com/watch?v=catsSleep07&t=42s", "Sleepy", "")).Result);
 
-            TestDatabase.WaitFor(() => VideoDB.GetVideoFromURL("gardenRain5", page.PageID).Posted && VideoDB.GetVideoFromURL(file, page.PageID).Posted);
+            TestDatabase.WaitFor(() => VideoDB.GetVideoFromURL("gardenRain5", page.PageID).Posted && VideoDB.GetVideoFromURL(file, page.PageID).Posted
+                && VideoDB.GetVideoFromURL("catsSleep07", page.PageID).Posted);
             var post = Posts().Single(p => (string)p["id"] == VideoDB.GetVideoFromURL("gardenRain5", page.PageID).PostedVideoID);
             Assert.Equal("http://www.youtube.com/videoplayback?id=gardenRain5&itag=22", (string)post["file_url"]);
             Assert.Equal(page.PageID, (string)post["page_id"]);
