@@ -63,7 +63,7 @@ namespace AlneTia
         /// save in AddVideos one step, so two threads handling the same video for the same page
         /// cannot both insert it.
         /// </summary>
-        private static object lockobj1 = new object();
+        private static object lockobj = new object();
         public class VideoInfo
         {
             public string Rank;
@@ -93,10 +93,10 @@ namespace AlneTia
         {
             // datain must be an object[] with the keyword at index 0 and an FBJeetLib.Page at
             // index 1; any other shape throws a cast or index exception on the worker thread.
-            var dh = (object[])datain;
+            var args = (object[])datain;
 
-            string keyword = dh[0].ToString();
-            FBJeetLib.Page page = ((FBJeetLib.Page)dh[1]);
+            string keyword = args[0].ToString();
+            FBJeetLib.Page page = ((FBJeetLib.Page)args[1]);
 
             // Results are ordered by "date" here, while SearchYoutubeTop asks for "relevance";
             // these rows are saved with IsSearch left at its default of true.
@@ -122,9 +122,9 @@ namespace AlneTia
         {
             // Same object[] contract as SearchYoutube; index 0 may be a channel name or an id,
             // which GetChannelString resolves.
-            var dh = (object[])datain;
-            string username = dh[0].ToString();
-            FBJeetLib.Page page = ((FBJeetLib.Page)dh[1]);
+            var args = (object[])datain;
+            string username = args[0].ToString();
+            FBJeetLib.Page page = ((FBJeetLib.Page)args[1]);
             GetVideosFromChannel(username, page);
         }
         /// <summary>
@@ -133,9 +133,9 @@ namespace AlneTia
         /// <param name="datain"></param>
         public static void SearchPlaylist(object datain)
         {
-            var dh = (object[])datain;
-            string pid = dh[0].ToString();
-            FBJeetLib.Page page = ((FBJeetLib.Page)dh[1]);
+            var args = (object[])datain;
+            string pid = args[0].ToString();
+            FBJeetLib.Page page = ((FBJeetLib.Page)args[1]);
             GetVideosFromVideoList(pid, "", page);
         }
         /// <summary>
@@ -333,10 +333,10 @@ namespace AlneTia
         /// <param name="datain"></param>
         public static void SearchYoutubeTop(object datain)
         {
-            var dh = (object[])datain;
+            var args = (object[])datain;
 
-            string keyword = dh[0].ToString();
-            FBJeetLib.Page page = ((FBJeetLib.Page)dh[1]);
+            string keyword = args[0].ToString();
+            FBJeetLib.Page page = ((FBJeetLib.Page)args[1]);
 
             // Results ordered by relevance are saved with IsSearch false. Unlike SearchYoutube,
             // this does not touch the page's search dates.
@@ -397,7 +397,7 @@ namespace AlneTia
                 {
                     vid.Rating = Convert.ToInt32(item.Rating);
                 }
-                lock (lockobj1)
+                lock (lockobj)
                 {
                     // The Url, which holds the video id, and the PageID together form the
                     // duplicate key, so the same video can be stored once for each page.

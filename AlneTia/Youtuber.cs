@@ -163,7 +163,7 @@ namespace AlneTia
                                 // A non-numeric value makes Convert.ToInt32 throw, which the outer
                                 // catch turns into an empty result.
                                 int itag = Convert.ToInt32(HttpUtility.UrlDecode(finalUrl, System.Text.Encoding.UTF8).Split('=')[1]);
-                                foreach (int i1 in resolutions.Keys)
+                                foreach (int key in resolutions.Keys)
                                 {
                                     // This check runs inside the key loop, so a preferred code is
                                     // accepted on the first pass even when it is not in the table.
@@ -174,12 +174,12 @@ namespace AlneTia
                                         correctUrl = getFormatURL(urlParts[i]);
                                         if (string.IsNullOrEmpty(correctUrl))
                                         {
-                                            correctUrl = SetQuality(itag, i1, urlParts[i]);
+                                            correctUrl = SetQuality(itag, key, urlParts[i]);
                                             continue;
                                         }
                                         return correctUrl;
                                     }
-                                    correctUrl = SetQuality(itag, i1, urlParts[i]);
+                                    correctUrl = SetQuality(itag, key, urlParts[i]);
                                     if (!string.IsNullOrEmpty(correctUrl))
                                     {
                                         if (lUserQuality <= 0)
@@ -210,16 +210,16 @@ namespace AlneTia
         /// </summary>
         private string getFormatURL(string urlParts)
         {
-            string[] finalUrls1 = urlParts.Split('&');
+            string[] finalUrls = urlParts.Split('&');
             string correctUrl = "";
 
-            foreach (string finalUrl1 in finalUrls1)
+            foreach (string finalUrl in finalUrls)
             {
-                if (finalUrl1.StartsWith("url"))
+                if (finalUrl.StartsWith("url"))
                 {
                     try
                     {
-                        correctUrl = HttpUtility.UrlDecode(HttpUtility.UrlDecode(finalUrl1.Split('=')[1], System.Text.Encoding.UTF8), System.Text.Encoding.UTF8);
+                        correctUrl = HttpUtility.UrlDecode(HttpUtility.UrlDecode(finalUrl.Split('=')[1], System.Text.Encoding.UTF8), System.Text.Encoding.UTF8);
                         break;
                     }
                     catch (Exception)

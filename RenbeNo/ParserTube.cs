@@ -205,11 +205,11 @@ namespace RenbeNo
                 playRequest.Method = Method.GET;
                 var playResponse = playClient.Execute(playRequest);
 
-                JObject platObj = JObject.Parse(playResponse.Content);
+                JObject playObj = JObject.Parse(playResponse.Content);
 
-                if (platObj != null && platObj["items"] != null && platObj["items"].Count() > 0)
+                if (playObj != null && playObj["items"] != null && playObj["items"].Count() > 0)
                 {
-                    foreach (var item in platObj["items"])
+                    foreach (var item in playObj["items"])
                     {
                         if (item["snippet"]["tags"] != null && item["snippet"]["tags"].Count() > 0)
                         {
@@ -449,11 +449,11 @@ namespace RenbeNo
                 playRequest.Method = Method.GET;
                 var playResponse = playClient.Execute(playRequest);
 
-                JObject platObj = JObject.Parse(playResponse.Content);
+                JObject playObj = JObject.Parse(playResponse.Content);
 
-                if (platObj["items"] != null)
+                if (playObj["items"] != null)
                 {
-                    foreach (var item in platObj["items"])
+                    foreach (var item in playObj["items"])
                     {
                         // Response items are matched to the input by id rather than by position,
                         // so the order of the response does not matter.
@@ -912,22 +912,22 @@ namespace RenbeNo
 
             foreach (var item in vidints)
             {
-                VideoInfo vn = new VideoInfo();
-                vn.Rank = item.Rank.ToString();
-                vn.Category = item.Category.ToString();
-                vn.CommentCount = item.CommentCount;
-                vn.Description = item.Description.ToString();
-                vn.FavoriteCount = item.FavoriteCount;
-                vn.Keywords = item.Keywords.ToString();
-                vn.Published = Functions.Functions.GetRelativeTime(item.Published);
+                VideoInfo info = new VideoInfo();
+                info.Rank = item.Rank.ToString();
+                info.Category = item.Category.ToString();
+                info.CommentCount = item.CommentCount;
+                info.Description = item.Description.ToString();
+                info.FavoriteCount = item.FavoriteCount;
+                info.Keywords = item.Keywords.ToString();
+                info.Published = Functions.Functions.GetRelativeTime(item.Published);
                 // A rating of 0 is shown as "--". Other ratings are shown with at most two
                 // decimals, so 4.5 gives "4.5" and 3.456 gives "3.46".
-                vn.Rating = item.Rating != 0 ? Convert.ToDouble(item.Rating).ToString("#.##") : "--";
-                vn.Title = item.Title.ToString();
-                vn.Uploader = item.Uploader.ToString();
-                vn.URL = item.URL;
-                vn.ViewCount = item.ViewCount;
-                list.Add(vn);
+                info.Rating = item.Rating != 0 ? Convert.ToDouble(item.Rating).ToString("#.##") : "--";
+                info.Title = item.Title.ToString();
+                info.Uploader = item.Uploader.ToString();
+                info.URL = item.URL;
+                info.ViewCount = item.ViewCount;
+                list.Add(info);
             }
 
             return list;

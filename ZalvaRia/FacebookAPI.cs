@@ -75,7 +75,7 @@ namespace ZalvaRia
         /// Checks inputtoken against debug_token, using successtoken as the access token. Returns
         /// the token to use, or "" when the check reports an error.
         /// </summary>
-        public static string GetValidAccessToken(string clintid, string appsect, string successtoken, string inputtoken)
+        public static string GetValidAccessToken(string clientid, string appsecret, string successtoken, string inputtoken)
         {
             // token and Successtoken are static, so every caller shares them. The result of one
             // check can leak into the next call through token.
@@ -91,25 +91,25 @@ namespace ZalvaRia
             if (res.Contains("error"))
             {
                 //insert new token
-                var license = VideoDB.GetAPIProperty(clintid);
-                license.FacebookAccessToken = inputtoken;
+                var auth = VideoDB.GetAPIProperty(clientid);
+                auth.FacebookAccessToken = inputtoken;
                 token = "";
                 // Graph error code 100 clears the stored token, which means the user has to log in
                 // again. Any other error keeps inputtoken as the stored value.
                 if (res.Contains("code\":100"))
                 {
                     //expired
-                    license.FacebookAccessToken = "";
+                    auth.FacebookAccessToken = "";
                 }
 
                 // Success_Code is cleared before saving, so the stored record keeps no user token
                 // after a failed check.
-                license.Success_Code = "";
-                if (VideoDB.UpadateOauthAPI(license))
+                auth.Success_Code = "";
+                if (VideoDB.UpadateOauthAPI(auth))
                 {
             
-                    Globals.lastApp = license;
-                    Globals.AddAuth(license);
+                    Globals.lastApp = auth;
+                    Globals.AddAuth(auth);
                 }
 
             }
@@ -123,7 +123,7 @@ namespace ZalvaRia
                     token = token.Substring(token.IndexOf("is_valid") + 1);
                     // An invalid token is traded for a long-lived one. If the exchange fails, an
                     // empty string comes back and becomes the result.
-                    var getstoken = GetRefreshToken(clintid, appsect, inputtoken);
+                    var getstoken = GetRefreshToken(clientid, appsecret, inputtoken);
              
                     token = getstoken;
                 }
@@ -138,9 +138,9 @@ namespace ZalvaRia
 
         }
 
-        public static string GetAppName(string clintid)
+        public static string GetAppName(string clientid)
         {
-            var Fbclient = new RestClient("https://graph.facebook.com/" + clintid + "?fields=name,picture");
+            var Fbclient = new RestClient("https://graph.facebook.com/" + clientid + "?fields=name,picture");
             var resquest = new RestRequest();
             resquest.Method = Method.GET;
             var content = Fbclient.Execute(resquest).Content;
@@ -210,24 +210,24 @@ namespace ZalvaRia
                 if (jobj != null && jobj.access_token != null)
                 {
                     newtoken = jobj.access_token;
-                    var license = new Authentication();
+                    var auth = new Authentication();
                     // The token that was sent in is stored as FacebookAccessToken, and the
                     // exchanged token is stored as Success_Code. Later calls to
                     // GetValidAccessToken pass these two back in that order.
-                    license.FacebookAccessToken = refreshtoken;
-                    license.Success_Code = newtoken;
-                    license.FBAppID = appid;
-                    license.FBAppSecret = appsecret;
-                    license.CreateDate = DateTime.Now;
-                    license.IsActive = true;
+                    auth.FacebookAccessToken = refreshtoken;
+                    auth.Success_Code = newtoken;
+                    auth.FBAppID = appid;
+                    auth.FBAppSecret = appsecret;
+                    auth.CreateDate = DateTime.Now;
+                    auth.IsActive = true;
 
                     // Globals.lastApp and the in-memory auth list change only when the database
                     // save succeeds.
-                    if (VideoDB.UpadateOauthAPI(license))
+                    if (VideoDB.UpadateOauthAPI(auth))
                     {
-                        Globals.lastApp = license;
+                        Globals.lastApp = auth;
                         
-                        Globals.AddAuth(license);
+                        Globals.AddAuth(auth);
                     }
                 }
 
@@ -253,9 +253,9 @@ namespace ZalvaRia
             return response.Content.ToString();
         }
 
-        public static JObject GetFreshToken(string srtAppid, Dictionary<string, string> param)
+        public static JObject GetFreshToken(string strAppID, Dictionary<string, string> param)
         {
-            var strURL = GetLoginURL(srtAppid);
+            var strURL = GetLoginURL(strAppID);
             var Fbclient = new RestClient(strURL);
             var resquest = new RestRequest();
             foreach (var item in param)

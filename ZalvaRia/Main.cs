@@ -597,7 +597,7 @@ namespace ZalvaRia
             }
         }
 
-        #region dortetor.htm function        
+        #region Functions the screens call
         private void ShowUnpostedVideos()
         {
             List<Video> list = new List<Video>();
@@ -663,28 +663,28 @@ namespace ZalvaRia
             _div.InnerHtml = html.ToString();
             if (CurPage == 1)
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("prevpage") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("prevpage") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((CurPage == TotalPage))
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("nextpage") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("nextpage") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((TotalPage == 0))
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("paging") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("paging") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((TotalPage > 0))
             {
                 HtmlElement paging = content.Document.GetElementById("pagenum");
                 paging.InnerHtml = CurPage.ToString();
-                HtmlElement paging1 = content.Document.GetElementById("pagecount");
-                paging1.InnerHtml = TotalPage.ToString();
+                HtmlElement pagecount = content.Document.GetElementById("pagecount");
+                pagecount.InnerHtml = TotalPage.ToString();
             }
             content.Document.InvokeScript("makeEditable");
         }
@@ -819,11 +819,11 @@ namespace ZalvaRia
 
             HtmlElement disqualify = content.Document.GetElementById("disqualify");
             disqualify.SetAttribute("value", Convert.ToInt32(_page.Disqualify).ToString());
-            HtmlElement dis1 = content.Document.GetElementById(Convert.ToInt32(_page.Disqualify).ToString());
-            dis1.SetAttribute("class", "test1");
+            HtmlElement disqualifyOption = content.Document.GetElementById(Convert.ToInt32(_page.Disqualify).ToString());
+            disqualifyOption.SetAttribute("class", "test1");
 
-            HtmlElement fromdate = content.Document.GetElementById("videoquality");
-            fromdate.SetAttribute("value", _page.VideoQuality.ToString());
+            HtmlElement videoquality = content.Document.GetElementById("videoquality");
+            videoquality.SetAttribute("value", _page.VideoQuality.ToString());
             HtmlElement qval = content.Document.GetElementById("opt" + _page.VideoQuality);
             qval.SetAttribute("class", "test1");
 
@@ -1361,28 +1361,28 @@ namespace ZalvaRia
             }
             if (CurPageError == 1)
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("prevpage") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("prevpage") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((CurPageError == TotalPageError))
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("nextpage") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("nextpage") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((TotalPageError == 0))
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("paging") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("paging") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((TotalPageError > 0))
             {
                 HtmlElement paging = content.Document.GetElementById("pagenum");
                 paging.InnerHtml = CurPageError.ToString();
-                HtmlElement paging1 = content.Document.GetElementById("pagecount");
-                paging1.InnerHtml = TotalPageError.ToString();
+                HtmlElement pagecount = content.Document.GetElementById("pagecount");
+                pagecount.InnerHtml = TotalPageError.ToString();
             }
         }
 
@@ -1537,28 +1537,28 @@ namespace ZalvaRia
             _div.InnerHtml = html.ToString();
             if (CurPostingPage == 1)
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("prevpage") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("prevpage") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((CurPostingPage == TotalPostingPage))
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("nextpage") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("nextpage") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((TotalPostingPage == 0))
             {
-                HTMLDocument doc0 = content.Document.DomDocument as HTMLDocument;
-                IHTMLDOMNode node = doc0.getElementById("paging") as IHTMLDOMNode;
+                HTMLDocument doc = content.Document.DomDocument as HTMLDocument;
+                IHTMLDOMNode node = doc.getElementById("paging") as IHTMLDOMNode;
                 node.parentNode.removeChild(node);
             }
             if ((TotalPostingPage > 0))
             {
                 HtmlElement paging = content.Document.GetElementById("pagenum");
                 paging.InnerHtml = CurPostingPage.ToString();
-                HtmlElement paging1 = content.Document.GetElementById("pagecount");
-                paging1.InnerHtml = TotalPostingPage.ToString();
+                HtmlElement pagecount = content.Document.GetElementById("pagecount");
+                pagecount.InnerHtml = TotalPostingPage.ToString();
             }
             content.Document.InvokeScript("makeEditable");
         }

@@ -20,11 +20,11 @@ namespace ZalvaRia
         /// The argument must be a Video. Any other non-null type makes the cast throw, so the null
         /// check after it only repeats the one above.
         /// </summary>
-        public static  void PostPage(object paged)
+        public static  void PostPage(object video)
         {
-            if (paged == null)
+            if (video == null)
                 return;
-            AlneTia.FBJeetLib.Video p = (AlneTia.FBJeetLib.Video)paged;
+            AlneTia.FBJeetLib.Video p = (AlneTia.FBJeetLib.Video)video;
             if (p == null)
                 return;
             MakePost(p);
