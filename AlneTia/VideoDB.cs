@@ -167,7 +167,7 @@ namespace AlneTia
 
                 // A positive value from ExecuteNonQuery counts as success. When it reports zero,
                 // status stays false but the child lists below are still rewritten.
-                if ((int)DBManager.ExecuteNonQuery(Query, dbParams) > 0)
+                if (DBManager.ExecuteNonQuery(Query, dbParams) > 0)
                 {
                     status = true;
                 }
@@ -636,8 +636,7 @@ namespace AlneTia
                             {
                                 // A later row with the same FBAppID replaces the earlier one, so
                                 // the newest of the app's rows is kept.
-                                Authentication auth = new Authentication();
-                                auth = GetAPI(reader);
+                                Authentication auth = GetAPI(reader);
                                 apilist[auth.FBAppID] = auth;
                             }
                         }
@@ -1014,7 +1013,7 @@ namespace AlneTia
                 {
                     // Downloaded is written from IsPostingVideo. That flag moves a video from the
                     // unposted list into the posting queue in every query below.
-                    int i = (int)DBManager.ExecuteNonQuery(Query,new Dictionary<string, object>(){
+                    int i = DBManager.ExecuteNonQuery(Query,new Dictionary<string, object>(){
                     {"PageID",video.PageID},{"Keywords", video.Keywords.GetWordInLimit(250)},{"Categories",video.Categories},
                     {"Description",video.Description},{"Title",video.Title},{"Thumbnail",video.Thumbnail},
                     {"Author", video.Author},{"CollectedOn",video.CollectedOn},{"Rating",video.Rating},{"Posted",video.Posted},

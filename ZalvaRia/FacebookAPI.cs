@@ -63,10 +63,9 @@ namespace ZalvaRia
 
         public static string GetLoginURL(string strAppID)
         {
-            string strURL = "";
             // response_type=token asks the dialog to return the user token in the redirect to
             // OAUTH_REDIR. The client does not exchange a code.
-            strURL = string.Format(FB_OAuthURL2, strAppID, OAUTH_REDIR, OAUTH_SCOPE);
+            string strURL = string.Format(FB_OAuthURL2, strAppID, OAUTH_REDIR, OAUTH_SCOPE);
 
             return strURL;
         }
@@ -123,9 +122,7 @@ namespace ZalvaRia
                     token = token.Substring(token.IndexOf("is_valid") + 1);
                     // An invalid token is traded for a long-lived one. If the exchange fails, an
                     // empty string comes back and becomes the result.
-                    var getstoken = GetRefreshToken(clientid, appsecret, inputtoken);
-             
-                    token = getstoken;
+                    token = GetRefreshToken(clientid, appsecret, inputtoken);
                 }
                 else
                 {

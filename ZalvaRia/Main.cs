@@ -62,8 +62,7 @@ namespace ZalvaRia
 
         public bool AddNewFBAppWithAppmanager()
         {
-            bool result = false;
-            result = ShowAppManagerForm();
+            bool result = ShowAppManagerForm();
             if (!result) return result;
             result = AddPage();
             if (!result) return result;
@@ -72,8 +71,7 @@ namespace ZalvaRia
 
         public void AddNewApp(string pageid)
         {
-            bool result = false;
-            result = ShowAppDetailForm(pageid);
+            bool result = ShowAppDetailForm(pageid);
             if (!result)
             {
                 sidebox.Navigate(Globals.GetFilePath(@"main\sidebar.htm"));
@@ -600,7 +598,7 @@ namespace ZalvaRia
         #region Functions the screens call
         private void ShowUnpostedVideos()
         {
-            List<Video> list = new List<Video>();
+            List<Video> list;
             if (_ShowAllVideo)
             {
                 list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, 20,false,true,true);

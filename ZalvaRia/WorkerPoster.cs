@@ -69,7 +69,6 @@ namespace ZalvaRia
                     // Post text is the page note on its own line, followed by the hashtags, each
                     // followed by one space.
                     String finaltags = "";
-                    postvideo = new AlneTia.FBJeetLib.Video();
                     postvideo = vid;
                     lpage = VideoDB.GetPageFromVideoID(vid.ID);
                     Youtuber cYouTube = new Youtuber(lpage.VideoQuality);
@@ -351,8 +350,7 @@ namespace ZalvaRia
 
             try
             {
-                Authentication ongoingaut = new Authentication();
-                ongoingaut = Globals.dictOAuth[lpage.AppID];
+                Authentication ongoingaut = Globals.dictOAuth[lpage.AppID];
                 dynamic t = FacebookAPI.PostVideoRequest(lYTUrl, postvideo, ongoingaut, lpage.IsPrivate, lpage.HasDescription, final);
                 if (t.id != null)
                 {
