@@ -153,7 +153,7 @@ namespace AlneTia
 
                 request.AddParameter("key", "YOUR_YOUTUBE_API_KEY");
                 request.AddParameter("part", "contentDetails");
-                request.AddParameter("maxResults", 50);
+                request.AddParameter("maxResults", ParserTube.PAGESIZE);
                 // A trimmed value that contains "UC" in any case and is 24 characters long is sent
                 // as an id; anything else, such as "SomeName", is looked up with forUsername.
                 if(channelname.Trim().ToUpper().Contains("UC") && channelname.Trim().Length == 24)
@@ -203,7 +203,7 @@ namespace AlneTia
 
             request.AddParameter("key", "YOUR_YOUTUBE_API_KEY");
             request.AddParameter("part", "snippet");
-            request.AddParameter("maxResults", 50);
+            request.AddParameter("maxResults", ParserTube.PAGESIZE);
             request.AddParameter("playlistId", PlaylistID);
             // The first call sends no pageToken; later recursive calls pass the token from the
             // previous response.
@@ -278,7 +278,7 @@ namespace AlneTia
 
             request.AddParameter("key", "YOUR_YOUTUBE_API_KEY");
             request.AddParameter("part", "snippet");
-            request.AddParameter("maxResults", 50);
+            request.AddParameter("maxResults", ParserTube.PAGESIZE);
             request.AddParameter("playlistId", playlistid);
             if (!string.IsNullOrEmpty(Pagetoken))
                 request.AddParameter("pageToken", Pagetoken);

@@ -392,10 +392,10 @@ namespace ZalvaRia
                             _totalVideo = VideoDB.GetUnpostedVideoCount(_page.PageID, false);
                     }
                     _TotalVideos = _totalVideo;
-                    if ((_totalVideo % 20) > 0)
-                        TotalPage = _totalVideo / 20 + 1;
+                    if ((_totalVideo % VideoDB.PAGE_SIZE) > 0)
+                        TotalPage = _totalVideo / VideoDB.PAGE_SIZE + 1;
                     else
-                        TotalPage = _totalVideo / 20;
+                        TotalPage = _totalVideo / VideoDB.PAGE_SIZE;
                     content.Navigate(Globals.GetFilePath(@"main\videolist.htm"));
                 }
                 finally
@@ -601,19 +601,19 @@ namespace ZalvaRia
             List<Video> list;
             if (_ShowAllVideo)
             {
-                list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, 20,false,true,true);
+                list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, VideoDB.PAGE_SIZE,false,true,true);
                 content.Document.InvokeScript("SetCSS", new object[] { "showvideos" });
             }
             else
             {
                 if (_isSeachVideos)
                 {
-                    list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, 20,false, true);
+                    list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, VideoDB.PAGE_SIZE,false, true);
                     content.Document.InvokeScript("SetCSS", new object[] { "searchyt" });
                 }
                 else
                 {
-                    list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, 20, false, false);
+                    list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, VideoDB.PAGE_SIZE, false, false);
                     content.Document.InvokeScript("SetCSS", new object[] { "findtop" });
                 }
             }
@@ -1323,7 +1323,7 @@ namespace ZalvaRia
 
         private void ShowList()
         {
-            List<Video> list = VideoDB.GetVideos(true, false, false, _page.PageID, CurPageError, 20);
+            List<Video> list = VideoDB.GetVideos(true, false, false, _page.PageID, CurPageError, VideoDB.ErrorPAGE_SIZE);
             StringBuilder html = new StringBuilder();
             string table = Globals.GetScreenFileText(@"main\errorlisttable.html");
             if (list != null && list.Count > 0)
@@ -1417,10 +1417,10 @@ namespace ZalvaRia
                 CurPageError = curPage;
                 int _totalVideo = VideoDB.GetErrorVideoCount(_page.PageID);
                 _TotalVideos = _totalVideo;
-                if ((_totalVideo % 20) > 0)
-                    TotalPageError = _totalVideo / 20 + 1;
+                if ((_totalVideo % VideoDB.ErrorPAGE_SIZE) > 0)
+                    TotalPageError = _totalVideo / VideoDB.ErrorPAGE_SIZE + 1;
                 else
-                    TotalPageError = _totalVideo / 20;
+                    TotalPageError = _totalVideo / VideoDB.ErrorPAGE_SIZE;
                 content.Navigate(Globals.GetFilePath(@"main\errorlist.html"));
             }
             finally
@@ -1449,10 +1449,10 @@ namespace ZalvaRia
                     if(PromptNoKeyword()) return;
                     int _totalVideo = VideoDB.GetPostingVideoCount(_page.PageID);
                     _TotalVideos = _totalVideo;
-                    if ((_totalVideo % 20) > 0)
-                        TotalPostingPage = _totalVideo / 20 + 1;
+                    if ((_totalVideo % VideoDB.PAGE_SIZE) > 0)
+                        TotalPostingPage = _totalVideo / VideoDB.PAGE_SIZE + 1;
                     else
-                        TotalPostingPage = _totalVideo / 20;
+                        TotalPostingPage = _totalVideo / VideoDB.PAGE_SIZE;
                     content.Navigate(Globals.GetFilePath(@"main\videopostinglist.htm"));
                 }
                 finally
@@ -1490,7 +1490,7 @@ namespace ZalvaRia
 
         private void ShowUnpostedVideosForPosting()
         {
-            List<Video> list = VideoDB.GetUnpostedVideos(_page.PageID, CurPostingPage, 20,true,true);
+            List<Video> list = VideoDB.GetUnpostedVideos(_page.PageID, CurPostingPage, VideoDB.PAGE_SIZE,true,true);
             StringBuilder html = new StringBuilder();
             string table = Globals.GetScreenFileText(@"main\videopostingtable.htm");
             if (list != null && list.Count > 0)

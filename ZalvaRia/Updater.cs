@@ -53,7 +53,7 @@ namespace ZalvaRia
         {
             ProcessStartInfo si = new ProcessStartInfo();
             // The updater lies beside the program, whatever the working directory.
-            si.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppUpdater.exe");
+            si.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Globals.APP_UPDATER);
 
             CreateUpdateFile();
 
@@ -65,7 +65,7 @@ namespace ZalvaRia
         private void CreateUpdateFile()
         {
             var appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            var filePath = appData + "\\valtevia\\jeetupdate.txt";
+            var filePath = appData + "\\" + Globals.COMPANY_NAME + "\\" + UPDATE_FILE;
 
             if (!File.Exists(filePath))
             {
