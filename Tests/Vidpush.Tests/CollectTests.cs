@@ -9,7 +9,8 @@ using static AlneTia.FBJeetLib;
 namespace Vidpush.Tests
 {
     /// <summary>
-    /// Collecting from YouTube (J6, J7, J9's tags, L1, L3, L10) against the stand-in's catalog.
+    /// Collecting videos and top videos from YouTube, a video's tags, keyword search, channel
+    /// information and a video's download address, against the stand-in's catalog.
     /// </summary>
     public class CollectTests
     {

@@ -13,7 +13,8 @@ using static Vidpush.Tests.FacebookHelpers;
 namespace Vidpush.Tests
 {
     /// <summary>
-    /// Facebook apps, pages and posting (J2, J3, J4, J11, J12) against the stand-in.
+    /// Facebook apps, adding and re-authorizing pages, and posting, also by URL, against the
+    /// stand-in.
     /// </summary>
     public class FacebookTests
     {

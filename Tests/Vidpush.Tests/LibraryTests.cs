@@ -11,7 +11,7 @@ using YouTubeVideo = Google.YouTube.Video;
 namespace Vidpush.Tests
 {
     /// <summary>
-    /// The library calls that the program offers its callers (L1 to L9) against the stand-in.
+    /// The library calls that the program offers its callers against the stand-in.
     /// </summary>
     public class LibraryTests
     {

@@ -8,7 +8,7 @@ using ZalvaRia;
 namespace Vidpush.Tests
 {
     /// <summary>
-    /// The start's hand-off to the updater (J1) and the closing of the main window (J15).
+    /// The start's hand-off to the updater and the closing of the main window.
     /// </summary>
     public class ProgramTests
     {

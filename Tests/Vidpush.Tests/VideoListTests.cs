@@ -9,8 +9,8 @@ using static AlneTia.FBJeetLib;
 namespace Vidpush.Tests
 {
     /// <summary>
-    /// The collected, queue and error lists (J8, J10, J13) with their counts and paging, the edit
-    /// path (J9) and AddVideos' rules (J6).
+    /// The collected, queue and error lists with their counts and paging, the edit path and
+    /// AddVideos' rules.
     /// </summary>
     public class VideoListTests
     {
