@@ -104,7 +104,7 @@ namespace AlneTia
 
                     try
                     {
-                        // GetAPI reads AppName back, and SaveOathAPI inserts it.
+                        // GetAPI reads AppName back, and SaveOauthAPI inserts it.
                         DBManager.ExecuteNonQuery("ALTER TABLE Authentication ADD AppName TEXT;", new Dictionary<string, object>());
                     }
                     catch
@@ -213,7 +213,7 @@ namespace AlneTia
         /// </summary>
         /// <param name="Oauth"></param>
         /// <returns></returns>
-        public static bool SaveOathAPI(Authentication Oauth)
+        public static bool SaveOauthAPI(Authentication Oauth)
         {
             // Always inserts a new row, with no check for an existing FBAppID. Duplicates matter
             // because GetAllAPI keys its result by that value. The statement is not inside a try,
@@ -232,7 +232,7 @@ namespace AlneTia
             return status;
         }
 
-        public static bool UpadateOauthAPI(Authentication Oauth)
+        public static bool UpdateOauthAPI(Authentication Oauth)
         {
             // Changes the secret, token, success code and date only on an active row whose FBAppID
             // matches. AppName and IsActive stay unchanged, and the IsActive entry in the
@@ -550,7 +550,7 @@ namespace AlneTia
         public static bool IsAPIExisting(string argpageID)
         {
             // Unlike IsPageExisting, any error returns false. Inactive rows are counted too, while
-            // UpadateOauthAPI's UPDATE only touches active ones.
+            // UpdateOauthAPI's UPDATE only touches active ones.
             string Query = "SELECT COUNT(FBAppID) FROM Authentication WHERE FBAppID=@id";
             try
             {

@@ -27,8 +27,8 @@ namespace ZalvaRia
         private void AddPage_Shown(object sender, EventArgs e)
         {
             this.Icon = Globals.Splash.Icon;
-            Globals.OathWindow = new Oauth();
-            if (Globals.OathWindow.ShowDialog(this) != DialogResult.OK)
+            Globals.OauthWindow = new Oauth();
+            if (Globals.OauthWindow.ShowDialog(this) != DialogResult.OK)
             {
                 Close();
                 return;

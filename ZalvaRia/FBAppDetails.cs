@@ -88,7 +88,7 @@ namespace ZalvaRia
                 {
                     VideoDB.DeleteAPI(appid);
                 }
-                isok = VideoDB.SaveOathAPI(objauth);
+                isok = VideoDB.SaveOauthAPI(objauth);
                 if (isok)
                 {
                     if (_page != null && _page.PageID != null)

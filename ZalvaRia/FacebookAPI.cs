@@ -43,11 +43,11 @@ namespace ZalvaRia
             // without "error" or "Invalid App ID" counts as valid.
             string url = "https://graph.facebook.com/" + strAppID + "?fields=roles&access_token=" + strAppID + "|" + appsecret;
             var Fbclient = new RestClient(url);
-            var resquest = new RestRequest();
+            var request = new RestRequest();
 
             try
             {
-                var response = Fbclient.Execute(resquest);
+                var response = Fbclient.Execute(request);
                 if (string.IsNullOrEmpty(response.Content.ToString()))
                     return blnIsValid = false;
                 if (response.Content.ToString().Contains("error") || response.Content.ToString().Contains("Invalid App ID"))
@@ -104,7 +104,7 @@ namespace ZalvaRia
                 // Success_Code is cleared before saving, so the stored record keeps no user token
                 // after a failed check.
                 auth.Success_Code = "";
-                if (VideoDB.UpadateOauthAPI(auth))
+                if (VideoDB.UpdateOauthAPI(auth))
                 {
             
                     Globals.lastApp = auth;
@@ -138,9 +138,9 @@ namespace ZalvaRia
         public static string GetAppName(string clientid)
         {
             var Fbclient = new RestClient("https://graph.facebook.com/" + clientid + "?fields=name,picture");
-            var resquest = new RestRequest();
-            resquest.Method = Method.GET;
-            var content = Fbclient.Execute(resquest).Content;
+            var request = new RestRequest();
+            request.Method = Method.GET;
+            var content = Fbclient.Execute(request).Content;
             dynamic obj = JObject.Parse(content);
             return obj != null && obj.name != null ? obj.name.ToString() : "";
         }
@@ -193,16 +193,16 @@ namespace ZalvaRia
                 var Fbclient = new RestClient(FacebookAPI.OAUTH_SHORT_TOKEN);
                 // The exchange parameters go in the query string because this is a GET.
                 Fbclient.AddDefaultHeader("Content-Type", "application/json");
-                var resquest = new RestRequest();
-                resquest.AddParameter("fb_exchange_token", refreshtoken);
-                resquest.AddParameter("client_id", appid);
-                resquest.AddParameter("client_secret", appsecret);
-                resquest.AddParameter("grant_type", "fb_exchange_token");
-                resquest.Method = Method.GET;
-                resquest.AddParameter("KeepAlive", "true");
+                var request = new RestRequest();
+                request.AddParameter("fb_exchange_token", refreshtoken);
+                request.AddParameter("client_id", appid);
+                request.AddParameter("client_secret", appsecret);
+                request.AddParameter("grant_type", "fb_exchange_token");
+                request.Method = Method.GET;
+                request.AddParameter("KeepAlive", "true");
                 // A failed exchange leaves newtoken as "". The catch below also swallows network
                 // and parse failures, so callers must treat "" as a failure.
-                var response = Fbclient.Execute(resquest).Content;
+                var response = Fbclient.Execute(request).Content;
                 dynamic jobj = JsonConvert.DeserializeObject(response);
                 if (jobj != null && jobj.access_token != null)
                 {
@@ -220,7 +220,7 @@ namespace ZalvaRia
 
                     // Globals.lastApp and the in-memory auth list change only when the database
                     // save succeeds.
-                    if (VideoDB.UpadateOauthAPI(auth))
+                    if (VideoDB.UpdateOauthAPI(auth))
                     {
                         Globals.lastApp = auth;
                         
@@ -240,12 +240,12 @@ namespace ZalvaRia
         public static string GetOauthRequest(Dictionary<string, string> param)
         {
             var Fbclient = new RestClient("https://graph.facebook.com/debug_token");
-            var resquest = new RestRequest();
+            var request = new RestRequest();
             foreach (var item in param)
             {
-                resquest.AddParameter(item.Key, item.Value);
+                request.AddParameter(item.Key, item.Value);
             }
-            var response = Fbclient.Execute(resquest);
+            var response = Fbclient.Execute(request);
 
             return response.Content.ToString();
         }
@@ -254,12 +254,12 @@ namespace ZalvaRia
         {
             var strURL = GetLoginURL(strAppID);
             var Fbclient = new RestClient(strURL);
-            var resquest = new RestRequest();
+            var request = new RestRequest();
             foreach (var item in param)
             {
-                resquest.AddParameter(item.Key, item.Value);
+                request.AddParameter(item.Key, item.Value);
             }
-            var response = Fbclient.Execute(resquest);
+            var response = Fbclient.Execute(request);
             return JObject.Parse(response.Content);
         }
 
@@ -295,38 +295,38 @@ namespace ZalvaRia
                     token = (string)access_token.access_token;
                     var fbclient = new RestClient(VIDEO_BASE_URL + video.PageID + "/videos");
 
-                    var resquest = new RestRequest();
+                    var request = new RestRequest();
 
-                    resquest.Method = Method.POST;
-                    resquest.AddParameter("access_token", token);
-                    resquest.AddParameter("file_url", fileurl);
-                    resquest.AddParameter("title", video.Title);
+                    request.Method = Method.POST;
+                    request.AddParameter("access_token", token);
+                    request.AddParameter("file_url", fileurl);
+                    request.AddParameter("title", video.Title);
                     if (!string.IsNullOrEmpty(lnote))
                     {
                         // lnote is appended directly, with no separator, unlike the other
                         // overload.
-                        resquest.AddParameter("description", video.Description + lnote);
+                        request.AddParameter("description", video.Description + lnote);
                     }else
-                        resquest.AddParameter("description", video.Description);
+                        request.AddParameter("description", video.Description);
 
                     if (argIsDraft)
                     {
-                        resquest.AddParameter("unpublished_content_type", "DRAFT");
-                        resquest.AddParameter("published", "false");
+                        request.AddParameter("unpublished_content_type", "DRAFT");
+                        request.AddParameter("published", "false");
                     }
                     else
                     {
-                        resquest.AddParameter("published", "true");
+                        request.AddParameter("published", "true");
 
                     }
                     // Caller parameters are added after the fixed ones, so a repeated key is sent
                     // twice rather than replacing the earlier value.
                     foreach (var item in param)
                     {
-                        resquest.AddParameter(item.Key, item.Value);
+                        request.AddParameter(item.Key, item.Value);
                     }
 
-                    response = JObject.Parse(fbclient.Execute(resquest).Content);
+                    response = JObject.Parse(fbclient.Execute(request).Content);
                 }
 
             }
@@ -350,7 +350,7 @@ namespace ZalvaRia
         /// <param name="video"></param>
         /// <param name="Oauth"></param>
         /// <returns></returns>
-        public static dynamic PostVideoRequest(string fileurl, AlneTia.FBJeetLib.Video video, AlneTia.FBJeetLib.Authentication Oauth, bool argIsDraft, bool HasDiscription, string lnote)
+        public static dynamic PostVideoRequest(string fileurl, AlneTia.FBJeetLib.Video video, AlneTia.FBJeetLib.Authentication Oauth, bool argIsDraft, bool HasDescription, string lnote)
         {
 
             dynamic response = null;
@@ -368,38 +368,38 @@ namespace ZalvaRia
 
                     var fbclient = new RestClient(VIDEO_BASE_URL + video.PageID + "/videos");
 
-                    var resquest = new RestRequest();
+                    var request = new RestRequest();
 
-                    resquest.Method = Method.POST;
-                    resquest.AddParameter("access_token", token);
-                    resquest.AddParameter("file_url", fileurl);
-                    resquest.AddParameter("title", video.Title);
-                    // HasDiscription set to true suppresses video.Description. With a note
+                    request.Method = Method.POST;
+                    request.AddParameter("access_token", token);
+                    request.AddParameter("file_url", fileurl);
+                    request.AddParameter("title", video.Title);
+                    // HasDescription set to true suppresses video.Description. With a note
                     // present, the note alone is sent; with no note, no description is sent.
                     if (string.IsNullOrEmpty(lnote))
                     {
-                        if (!HasDiscription && !string.IsNullOrEmpty(video.Description))
-                            resquest.AddParameter("description", video.Description);
+                        if (!HasDescription && !string.IsNullOrEmpty(video.Description))
+                            request.AddParameter("description", video.Description);
                     }
                     else
                     {
-                        if (!HasDiscription && !string.IsNullOrEmpty(video.Description))
-                            resquest.AddParameter("description", video.Description + "\n" + lnote);
+                        if (!HasDescription && !string.IsNullOrEmpty(video.Description))
+                            request.AddParameter("description", video.Description + "\n" + lnote);
                         else
-                            resquest.AddParameter("description", lnote);
+                            request.AddParameter("description", lnote);
                     }
 
-                    resquest.AddParameter("type", "WATCH_VIDEO");
-                    resquest.AddParameter("publish_to_news_feed", "true");
+                    request.AddParameter("type", "WATCH_VIDEO");
+                    request.AddParameter("publish_to_news_feed", "true");
                     // When this is not a draft, "published" is not sent, so the Graph API default
                     // applies.
                     if (argIsDraft)
                     {
-                        resquest.AddParameter("unpublished_content_type", "DRAFT");
-                        resquest.AddParameter("published", "false");
+                        request.AddParameter("unpublished_content_type", "DRAFT");
+                        request.AddParameter("published", "false");
                     }
 
-                    response = JObject.Parse(fbclient.Execute(resquest).Content);
+                    response = JObject.Parse(fbclient.Execute(request).Content);
                 }
                 else
                 {
@@ -432,13 +432,13 @@ namespace ZalvaRia
 
                 var Fbclient = new RestClient(VIDEO_BASE_URL + pageid);
                 Fbclient.AddDefaultHeader("Content-Type", "application/json");
-                var resquest = new RestRequest();
-                resquest.AddParameter("fields", "access_token");
-                resquest.AddParameter("access_token", success_code);
-                resquest.Method = Method.GET;
+                var request = new RestRequest();
+                request.AddParameter("fields", "access_token");
+                request.AddParameter("access_token", success_code);
+                request.Method = Method.GET;
                 // A Graph error body still parses, so this returns that object rather than null.
                 // Only transport or parse failures give null.
-                var response = JObject.Parse(Fbclient.Execute(resquest).Content);
+                var response = JObject.Parse(Fbclient.Execute(request).Content);
                 return response;
 
             }
@@ -474,13 +474,13 @@ namespace ZalvaRia
                     var Fbclient = new RestClient(VIDEO_BASE_URL + url);
 
                     Fbclient.AddDefaultHeader("Content-Type", "application/json");
-                    var resquest = new RestRequest();
-                    resquest.AddParameter("access_token", success_code);
-                    resquest.AddParameter("fields", "accounts,id,name,email");
-                    resquest.Method = Method.GET;
+                    var request = new RestRequest();
+                    request.AddParameter("access_token", success_code);
+                    request.AddParameter("fields", "accounts,id,name,email");
+                    request.Method = Method.GET;
                     // The first response nests the pages under "accounts", so the first batch of
                     // pages comes from accounts.data.
-                    dynamic response = JObject.Parse(Fbclient.Execute(resquest).Content);
+                    dynamic response = JObject.Parse(Fbclient.Execute(request).Content);
 
                     pagelist.AddRange(FacebookAPI.GetFbpagesList(response));
 

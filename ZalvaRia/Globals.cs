@@ -33,12 +33,12 @@ namespace ZalvaRia
         public static bool goFBAPP = false;
 
         public static Main MainWindow;
-        public static Oauth OathWindow;
+        public static Oauth OauthWindow;
         public static AddPage AddPage;
         public static FBAppDetails FBAppDetails;
         public static APPSupervisor Posting;
 
-        public static DateTime MesssageTime;
+        public static DateTime MessageTime;
         public static bool FirstMessage = true;
 
         /// <summary>

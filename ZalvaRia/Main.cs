@@ -33,7 +33,7 @@ namespace ZalvaRia
         public bool IsChannel = false;
         public bool IsPlaylist = false;
         private bool LetClose = true;
-        private bool _isSeachVideos = false;
+        private bool _isSearchVideos = false;
         private bool _ShowAllVideo = false;
         private int _TotalVideos = 0;
         private Dictionary<int,Video> _videos=null;
@@ -245,7 +245,7 @@ namespace ZalvaRia
                         app.Success_Code = refreshToken;
                         Globals.lastApp = app;
                         Globals.AddAuth(app);
-                        VideoDB.UpadateOauthAPI(app);
+                        VideoDB.UpdateOauthAPI(app);
                     }
                     sidebox.Navigate(Globals.GetFilePath(@"main\sidebar.htm"));
                 }
@@ -357,7 +357,7 @@ namespace ZalvaRia
             System.Diagnostics.Process.Start(url);
         }
 
-        #region Load Video Lsit
+        #region Load Video List
         public void ShowPage(string ID,int curPage,bool IsAll)
         {
             if(IsAll)
@@ -386,7 +386,7 @@ namespace ZalvaRia
                         _totalVideo = VideoDB.GetUnpostedVideoCount(_page.PageID, true,true);
                     else
                     {
-                        if (_isSeachVideos)
+                        if (_isSearchVideos)
                             _totalVideo = VideoDB.GetUnpostedVideoCount(_page.PageID, true);
                         else
                             _totalVideo = VideoDB.GetUnpostedVideoCount(_page.PageID, false);
@@ -431,7 +431,7 @@ namespace ZalvaRia
         {
             if (!PromptNoKeyword())
             {
-                _isSeachVideos = true;
+                _isSearchVideos = true;
                 ShowPage(_page.PageID, 1,false);
             }
             content.Document.InvokeScript("SearchShow");
@@ -451,7 +451,7 @@ namespace ZalvaRia
         {
             if (!PromptNoKeyword())
             {
-                _isSeachVideos = false;
+                _isSearchVideos = false;
                 ShowPage(_page.PageID, 1, false);
             } 
             content.Document.InvokeScript("FindtopShow");
@@ -606,7 +606,7 @@ namespace ZalvaRia
             }
             else
             {
-                if (_isSeachVideos)
+                if (_isSearchVideos)
                 {
                     list = VideoDB.GetUnpostedVideos(_page.PageID, CurPage, VideoDB.PAGE_SIZE,false, true);
                     content.Document.InvokeScript("SetCSS", new object[] { "searchyt" });
@@ -715,7 +715,7 @@ namespace ZalvaRia
                         headertext="All Results";
                     else
                     {
-                        if (_isSeachVideos)
+                        if (_isSearchVideos)
                             headertext = "Search Results";
                         else
                             headertext = "Top Results";
@@ -1051,7 +1051,7 @@ namespace ZalvaRia
                 Globals.lastApp = auth;
                 Globals.AddAuth(auth);
                 VideoDB.DeleteAPI(auth.FBAppID);
-                return VideoDB.SaveOathAPI(auth);
+                return VideoDB.SaveOauthAPI(auth);
             }
             if (!appexisting | idsecretchanged)
             {
@@ -1071,7 +1071,7 @@ namespace ZalvaRia
             Globals.lastApp = auth;
             Globals.AddAuth(auth);
             VideoDB.DeleteAPI(auth.FBAppID);
-            return VideoDB.SaveOathAPI(auth);
+            return VideoDB.SaveOauthAPI(auth);
         }
         #region Update Video
 

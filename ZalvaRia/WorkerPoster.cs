@@ -78,12 +78,12 @@ namespace ZalvaRia
                     if (string.IsNullOrEmpty(lpage.AppID))
                     {
                         //show window only once
-                        if (DateTime.Now.Subtract(Globals.MesssageTime).TotalHours >= 1)
+                        if (DateTime.Now.Subtract(Globals.MessageTime).TotalHours >= 1)
                             Globals.FirstMessage = true;
                         if (Globals.FirstMessage)
                         {
                             MessageBox.Show("Your video " + vid.Title + " is not posted. " + lpage.FBScreenName + " page is not  associated with a Facebook App. Please add a Facebook App and try again.", "No FB App associated!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            Globals.MesssageTime = DateTime.Now;
+                            Globals.MessageTime = DateTime.Now;
                         }
                         Globals.MainWindow.ShowStatus("Please add an FB app to post this video.", vid.ID);
                         Globals.FirstMessage = false;
@@ -179,13 +179,13 @@ namespace ZalvaRia
                                         // hour has passed the flag is re-armed, and showing the
                                         // box clears it again. The status line and the saved
                                         // reason are still updated every time.
-                                        if (DateTime.Now.Subtract(Globals.MesssageTime).TotalHours >= 1)
+                                        if (DateTime.Now.Subtract(Globals.MessageTime).TotalHours >= 1)
                                             Globals.FirstMessage = true;
                                         //show window only once
                                         if (Globals.FirstMessage)
                                         {
                                             MessageBox.Show("Your video '" + vid.Title + "' is not posted. Your app is not authorized for (" + lpage.FBScreenName + ") page. Please authorize your app and try again.", "App not authorized", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                            Globals.MesssageTime = DateTime.Now;
+                                            Globals.MessageTime = DateTime.Now;
                                             Globals.FirstMessage = false;
                                         }
                                         vid.PostedOn = DateTime.Now;
@@ -215,20 +215,20 @@ namespace ZalvaRia
                                 {
                                     oauth.FacebookAccessToken = "";
                                 }
-                                if (VideoDB.UpadateOauthAPI(oauth))
+                                if (VideoDB.UpdateOauthAPI(oauth))
                                 {
                                     Globals.lastApp = oauth;
                                     Globals.AddAuth(oauth);
                                 }
 
                                 //show window only once
-                                if (DateTime.Now.Subtract(Globals.MesssageTime).TotalHours >= 1)
+                                if (DateTime.Now.Subtract(Globals.MessageTime).TotalHours >= 1)
                                     Globals.FirstMessage = true;
                                 //show window only once
                                 if (Globals.FirstMessage)
                                 {
                                     MessageBox.Show("Your video '" + vid.Title + "' is not posted. Your app is not authorized for (" + lpage.FBScreenName + ") page. Please authorize your app and try again.", "App not authorized", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                    Globals.MesssageTime = DateTime.Now;
+                                    Globals.MessageTime = DateTime.Now;
                                     Globals.FirstMessage = false;
                                 }
                                 vid.PostedOn = DateTime.Now;

@@ -41,7 +41,7 @@ namespace Vidpush.Tests
                 thread.Join();
                 ZalvaRia.Globals.MainWindow = window;
                 ZalvaRia.Globals.FirstMessage = false;
-                ZalvaRia.Globals.MesssageTime = DateTime.Now;
+                ZalvaRia.Globals.MessageTime = DateTime.Now;
             }
             return window;
         }
@@ -64,7 +64,7 @@ namespace Vidpush.Tests
         {
             Window();
             VideoDB.DeleteAPI(appId);
-            Assert.True(VideoDB.SaveOathAPI(new Authentication { FBAppID = appId, FBAppSecret = secret, CreateDate = DateTime.Now, IsActive = true }));
+            Assert.True(VideoDB.SaveOauthAPI(new Authentication { FBAppID = appId, FBAppSecret = secret, CreateDate = DateTime.Now, IsActive = true }));
             ZalvaRia.Globals.lastApp = VideoDB.GetAPIProperty(appId);
             ZalvaRia.Globals.lastApp.FacebookAccessToken = LogIn(appId);
             Assert.NotEmpty(FacebookAPI.GetRefreshToken(appId, secret, ZalvaRia.Globals.lastApp.FacebookAccessToken));
